@@ -1,0 +1,8 @@
+using UnityEngine;
+using GalnoDor;
+
+// Represents the Currency you have
+public class Currency : GalnoDor.DbTable {
+	public string code { get; set; }
+	public int amount { get; set; }
+}
