@@ -45,11 +45,11 @@ public class GameTopping : MonoBehaviour
         timeBar.SetActive(true);
 
         // The tap hint shows only during a user's first five sessions (sessionNumber 0 to 4).
-        if (DbManager.Instance.userSettings.sessionNumber < 5)
+        if (DbManager.get.userSettings.sessionNumber < 5)
             tapHand.SetActive(true);
 
         // Cake Rotation
-        currentCake = GameplayManager.Instance.currentCakeView.transform;
+        currentCake = GameplayManager.get.currentCakeView.transform;
 
         // SetRelative makes this one full turn from the cake's current angle, lasting exactly as
         // long as the time bar.
@@ -67,7 +67,7 @@ public class GameTopping : MonoBehaviour
         currentTime += Time.deltaTime;
         // Maps elapsed time onto a draining bar: with a 5 s duration, 1.25 s gives a fill of 0.75
         // and 5 s gives 0.
-        timeBarfilling.fillAmount = EvraLix.Remap(currentTime, 0, miniGameDuration, 1, 0);
+        timeBarfilling.fillAmount = BlissUtils.Remap(currentTime, 0, miniGameDuration, 1, 0);
 
         foreach (Touch touch in Input.touches)
         {
@@ -97,9 +97,9 @@ public class GameTopping : MonoBehaviour
     IEnumerator ShowFinal()
     {
         isEndGame = true;
-        GameplayManager.Instance.rankPanel.animator.SetBool("ReadyToHide", false);
+        GameplayManager.get.rankPanel.animator.SetBool("ReadyToHide", false);
         yield return new WaitForSeconds(1);
-        GameplayManager.Instance.buildingManager.ShowResultsPanel();
+        GameplayManager.get.buildingManager.ShowResultsPanel();
     }
 
     bool TouchAvoidInterface()

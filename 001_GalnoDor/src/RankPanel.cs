@@ -34,7 +34,7 @@ public class RankPanel : MonoBehaviour {
         totalExpText.text= currentRank.nextRankExp.ToString();
 
         // The initial bar width is proportional to current exp, clamped to totalBarWidht.
-        float calculatedSize = BlissUtilities.Remap(DbManager.get.currentState.currentRankExp, 0, currentRank.nextRankExp, 0, totalBarWidht);
+        float calculatedSize = BlissUtils.Remap(DbManager.get.currentState.currentRankExp, 0, currentRank.nextRankExp, 0, totalBarWidht);
         var progressSize = barFilling.rectTransform.sizeDelta;
         progressSize.x = Mathf.Clamp(calculatedSize, 0,totalBarWidht);
         barFilling.rectTransform.sizeDelta = progressSize;
@@ -66,7 +66,7 @@ public class RankPanel : MonoBehaviour {
 
         }
 
-        float calculatedSize = BlissUtilities.Remap(currentExp+newExp, 0, currentRank.nextRankExp, 0, totalBarWidht);
+        float calculatedSize = BlissUtils.Remap(currentExp+newExp, 0, currentRank.nextRankExp, 0, totalBarWidht);
         var newSize = barFilling.rectTransform.sizeDelta;
         newSize.x = Mathf.Clamp(calculatedSize, 0,totalBarWidht);
          
@@ -110,7 +110,7 @@ public class RankPanel : MonoBehaviour {
                     // With no carry, the bar stays empty.
                     if(residualExp > 0)
                     {
-                        newSize.x = BlissUtilities.Remap(residualExp, 0, currentRank.nextRankExp, 0, totalBarWidht);
+                        newSize.x = BlissUtils.Remap(residualExp, 0, currentRank.nextRankExp, 0, totalBarWidht);
                         barFilling.rectTransform.DOSizeDelta(newSize,fillingSpeed).SetSpeedBased().SetEase(Ease.Linear);
                     }
                 });

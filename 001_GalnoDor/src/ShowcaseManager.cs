@@ -21,6 +21,7 @@ public class ShowcaseManager : MonoBehaviour
     void Start()
     {   
         Shelf[] shelfs = GalnoDor.DbManager.get.shelfs;
+        for(int i = 0; i < shelfViews.Length; i++) shelfViews[i].Setup(shelfs[i]);
         SetPlaceHoldersPositions();
         ExposedCakeView exposedCakeView = null;
 

@@ -29,6 +29,15 @@ namespace GalnoDor
             return GetBuildDate().ToString(format);
         }
 
+        /// <summary>
+        /// Maps value linearly from the range from1..to1 onto from2..to2, without clamping: 5 in
+        /// 0..10 onto 1..0 gives 0.5.
+        /// </summary>
+        public static float Remap(float value, float from1, float to1, float from2, float to2)
+        {
+            return (value - from1) / (to1 - from1) * (to2 - from2) + from2;
+        }
+
         public delegate void CheckConnectionCallback(bool available);
 
         /// <summary>

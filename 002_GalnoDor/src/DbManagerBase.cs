@@ -41,6 +41,19 @@ namespace GalnoDor
 			{
 				if (_sqlManager == null)
 					_sqlManager = GetComponent<SimpleSQLManager>();
+				// Prepares the database once per run, before the first query; flagged first because
+				// persistentDbPath reads this getter again.
+				if (!databasePrepared)
+				{
+					databasePrepared = true;
+					if (PlayerPrefs.GetString(VERSION_NUMBER_PREFS_KEY, DEFAULT_VERSION_PREFS_KEY) != version)
+					{
+						CreateDatabase();
+						PlayerPrefs.SetString(VERSION_NUMBER_PREFS_KEY, version);
+					}
+					else
+						UpdateDatabase();
+				}
 				return _sqlManager;
 			}
 		}
