@@ -1,0 +1,16 @@
+using Xunit;
+
+public class SmokeTests
+{
+	[Fact]
+	public void LoadingBarLeadsIntoGameplay()
+	{
+		using var game = new Game(toGameplay: false);
+		Assert.Contains("image LoadingBar: loading_bar fill 0.00", game.Screen);
+		game.Wait(1);
+		Assert.InRange(Game.Find<UnityEngine.UI.Image>().fillAmount, .45f, .55f);
+		game.Wait(1.1f);
+		Assert.NotNull(Game.Find<GameplayManager>());
+		Assert.Contains("text Points: 0", game.Screen);
+	}
+}
