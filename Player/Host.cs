@@ -95,12 +95,17 @@ public static class Host
 	{
 		int dot = target.LastIndexOf('.');
 		var type = typeof(GameFramework).Assembly.GetTypes().First(t => t.Name == target.Substring(0, dot));
-		var component = typeof(UnityEngine.Object).GetMethod("FindObjectOfType").MakeGenericMethod(type).Invoke(null, null)
-			?? throw new ArgumentException("no live " + type.Name);
+		var component = typeof(UnityEngine.Object).GetMethod("FindObjectOfType").MakeGenericMethod(type).Invoke(null, null);
+		if (component == null)
+		{
+			Debug.LogError("call " + target + ": no live " + type.Name);
+			return;
+		}
 		var method = type.GetMethods().First(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length >= args.Length);
 		var values = method.GetParameters().Select((p, i) => i < args.Length
 			? Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture) : p.DefaultValue).ToArray();
-		method.Invoke(component, values);
+		try { method.Invoke(component, values); }
+		catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
 	}
 
 	/// <summary>The active Texts (object name: text) and what each active Image shows.</summary>
