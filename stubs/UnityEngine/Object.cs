@@ -11,7 +11,14 @@ namespace UnityEngine
     {
         internal bool destroyed, pendingDestroy;
 
-        public string name { get; set; }
+        string m_Name;
+
+        // A component's name is its GameObject's name, as in the engine.
+        public string name
+        {
+            get => this is Component c && c.gameObject != null ? c.gameObject.name : m_Name;
+            set { if (this is Component c && c.gameObject != null) c.gameObject.name = value; else m_Name = value; }
+        }
 
         public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.destroyed;
         public static bool operator ==(Object a, Object b) => a ? ReferenceEquals(a, b) : !b;
@@ -87,7 +94,6 @@ namespace UnityEngine
             }
             var c = (Component)Activator.CreateInstance(type);
             c.gameObject = this;
-            c.name = name;
             components.Add(c);
             if (!Engine.building && !isPrefab && activeInHierarchy) Engine.Wake(c);
             return c;
