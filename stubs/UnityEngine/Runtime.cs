@@ -46,10 +46,11 @@ namespace UnityEngine
         /// <summary>Host: the key is pressed in the next frame.</summary>
         public static void PressKey(KeyCode key) => keysDown.Add(key);
 
-        internal static void Clear()
+        internal static void Clear(bool pointer = false)
         {
             frameTouches.Clear();
             keysDown.Clear();
+            if (pointer) mousePosition = Vector3.zero;
         }
     }
 
