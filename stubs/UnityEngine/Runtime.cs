@@ -10,7 +10,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => 1f / 60f;
-        public static float unscaledDeltaTime => deltaTime;
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
     }
@@ -31,7 +30,6 @@ namespace UnityEngine
         static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
         public static Touch[] touches => frameTouches.ToArray();
-        public static int touchCount => frameTouches.Count;
         public static Touch GetTouch(int index) => frameTouches[index];
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
         public static Vector3 mousePosition { get; private set; }
@@ -60,8 +58,8 @@ namespace UnityEngine
         public static int height { get; set; } = 1920;
     }
 
-    public enum RuntimePlatform { Android, IPhonePlayer, LinuxPlayer }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum RuntimePlatform { Android, IPhonePlayer }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork }
 
     /// <summary>The host sets what the device and the build report.</summary>
     public static class Application
@@ -87,7 +85,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => System.Console.WriteLine(message);
-        public static void LogWarning(object message) => System.Console.WriteLine("Warning: " + message);
         public static void LogError(object message) => System.Console.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => System.Console.WriteLine("Exception: " + exception);
     }
