@@ -14,7 +14,6 @@ using Object = UnityEngine.Object;
 /// <summary>The engine stand-in's and DOTween's rules, through the game where it rests on them, and the scene pieces.</summary>
 public class EngineTests
 {
-	static T Named<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(c => c.name == name);
 
 	static void StepUntil(System.Func<bool> done)
 	{
@@ -145,7 +144,7 @@ public class EngineTests
 			data = game.Data;
 			game.Run("call CurrencyManager.AddCurrency SC 100");
 			game.Wait(.25f);
-			Assert.InRange(int.Parse(Named<Text>("SC").text), 201, 299);
+			Assert.InRange(int.Parse(Game.Named<Text>("SC").text), 201, 299);
 			game.Wait(.3f);
 			Assert.Contains("text SC: 300", game.Screen);
 		}
@@ -158,7 +157,7 @@ public class EngineTests
 	public void RankBarFillsAtItsSpeedFromOneKeyPress()
 	{
 		using var game = new Game();
-		var bar = Named<Image>("RankBar").rectTransform;
+		var bar = Game.Named<Image>("RankBar").rectTransform;
 		game.Run("key T");
 		game.Wait(.2f);
 		Assert.InRange(bar.sizeDelta.x, 50, 65); // 120 units at 300 a second
@@ -240,7 +239,7 @@ public class EngineTests
 		Assert.Equal(-.1875f, mark.localPosition.y, 3); // y scaled by half the quad's width
 		Assert.Equal(.02f, mark.localScale.x, 3);
 
-		var hand = Named<Image>("Hand");
+		var hand = Game.Named<Image>("Hand");
 		Assert.Equal(1, hand.color.a);
 		game.Wait(1);
 		Assert.InRange(hand.color.a, .01f, .99f);
@@ -256,7 +255,7 @@ public class EngineTests
 		Assert.Equal(0, record.lines.color.a);
 		Assert.Equal(0, record.recordText.color.a);
 		Assert.Equal(0, hand.color.a);
-		Assert.Equal(0, Named<Image>("Line").color.a);
+		Assert.Equal(0, Game.Named<Image>("Line").color.a);
 		Assert.DoesNotContain("Exception:", game.Log);
 	}
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using GalnoDor;
 using UnityEngine;
@@ -44,6 +45,12 @@ public sealed class Game : IDisposable
 	public void Wait(float seconds) => Run("wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 	public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+
+	/// <summary>The live active component of that type on the object of that name.</summary>
+	public static T Named<T>(string name) where T : Component => UnityEngine.Object.FindObjectsOfType<T>().First(c => c.name == name);
+
+	/// <summary>The stored amount of a currency.</summary>
+	public static int Stored(string code) => DbManager.get.GetTable<Currency>().First(c => c.code == code).amount;
 
 	/// <summary>Taps when the pulsing section is at the given share of its current limit.</summary>
 	public void TapAt(float share)

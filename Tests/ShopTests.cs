@@ -6,9 +6,8 @@ using Object = UnityEngine.Object;
 
 public class ShopTests
 {
-	static Button Button(string name) => Object.FindObjectsOfType<Button>().First(b => b.name == name);
-	static string Text(string name) => Object.FindObjectsOfType<Text>().First(t => t.name == name).text;
-	static int Stored(string code) => DbManager.get.GetTable<Currency>().First(c => c.code == code).amount;
+	static Button Button(string name) => Game.Named<Button>(name);
+	static string Text(string name) => Game.Named<Text>(name).text;
 	static T Row<T>(int id) where T : DbTable, new() => DbManager.get.GetTable<T>().First(r => r.id == id);
 
 	[Fact]
@@ -18,7 +17,7 @@ public class ShopTests
 		Assert.False(Button("PrevCake").interactable);
 		Assert.Equal("100", Text("CakePrice"));
 		game.Run("call CakePanel.UpgradeRocket", "wait 0.6");
-		Assert.Equal(100, Stored("SC"));
+		Assert.Equal(100, Game.Stored("SC"));
 		Assert.Equal(2, Row<Cake>(1).currentLevel);
 		var vanilla = GameplayManager.get.currentCakeView;
 		Assert.Contains("text SC: 100\n", game.Screen);
@@ -33,7 +32,7 @@ public class ShopTests
 		Assert.Equal("20", Text("CakePrice"));
 		Assert.False(Button("BuyCake").interactable);
 		game.Run("call CakePanel.BuyRocket", "wait 0.1");
-		Assert.Equal(15, Stored("HC"));
+		Assert.Equal(15, Game.Stored("HC"));
 		Assert.False(Row<Cake>(2).purchased);
 		Assert.Same(vanilla, GameplayManager.get.currentCakeView);
 		Assert.Equal("cake_vanilla", Row<CurrentState>(1).currentCake);
@@ -47,7 +46,7 @@ public class ShopTests
 		Assert.True(Button("PrevCake").interactable);
 
 		game.Run("call CurrencyManager.AddCurrency HC 15", "call CakePanel.PrevRocket", "call CakePanel.BuyRocket", "wait 0.6");
-		Assert.Equal(10, Stored("HC"));
+		Assert.Equal(10, Game.Stored("HC"));
 		Assert.Contains("text HC: 10\n", game.Screen);
 		Assert.True(Row<Cake>(2).purchased);
 		Assert.Equal("cake_chocolate", Row<CurrentState>(1).currentCake);
@@ -76,7 +75,7 @@ public class ShopTests
 		Assert.Same(cherry, GameplayManager.get.currentFinalTopping);
 
 		game.Run("call FinalToppingPanel.BuySat", "wait 0.6");
-		Assert.Equal(150, Stored("SC"));
+		Assert.Equal(150, Game.Stored("SC"));
 		Assert.Contains("text SC: 150\n", game.Screen);
 		Assert.True(Row<FinalTopping>(2).purchased);
 		Assert.Equal("topping_candle", Row<CurrentState>(1).currentFinalTopping);
@@ -103,24 +102,24 @@ public class ShopTests
 	{
 		using var game = new Game();
 		game.Run("call CurrencyManager.AddCurrency SC 50", "wait 0.25");
-		Assert.Equal(250, Stored("SC"));
+		Assert.Equal(250, Game.Stored("SC"));
 		Assert.InRange(int.Parse(Text("SC")), 201, 249);
 		game.Wait(.3f);
 		Assert.Equal("250", Text("SC"));
 
 		game.Run("call CurrencyManager.SubstractCurrency HC 10", "wait 0.6");
-		Assert.Equal(20, Stored("HC"));
+		Assert.Equal(20, Game.Stored("HC"));
 		Assert.Equal("20", Text("HC"));
 
 		game.Run("call CurrencyManager.AddTemporalCurrency SC 30", "wait 0.6");
 		Assert.Equal("280", Text("SC"));
-		Assert.Equal(250, Stored("SC"));
+		Assert.Equal(250, Game.Stored("SC"));
 		game.Run("call CurrencyManager.SaveTempCurrency SC", "wait 0.6");
-		Assert.Equal(280, Stored("SC"));
+		Assert.Equal(280, Game.Stored("SC"));
 		Assert.Equal("280", Text("SC"));
 		// The saved run currency is no longer added on top.
 		game.Run("call CurrencyManager.AddCurrency SC 20", "wait 0.6");
-		Assert.Equal(300, Stored("SC"));
+		Assert.Equal(300, Game.Stored("SC"));
 		Assert.Equal("300", Text("SC"));
 		Assert.DoesNotContain("Exception:", game.Log);
 	}

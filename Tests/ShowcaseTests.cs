@@ -22,7 +22,6 @@ public class ShowcaseTests
 	static GameObject Part(Transform t, string name) =>
 		Enumerable.Range(0, t.childCount).Select(t.GetChild).Select(c => c.name == name ? c.gameObject : Part(c, name)).FirstOrDefault(g => g != null);
 	static GameObject Part(ExposedCakeView view, string name) => Part(view.transform, name);
-	static int StoredSC() => DbManager.get.GetTable<Currency>().First(c => c.code == "SC").amount;
 
 	[Fact]
 	public void OfflineShowcaseLaysOutShelvesAndCakesButPaysNothing()
@@ -49,7 +48,7 @@ public class ShowcaseTests
 		// Offline nothing becomes harvestable.
 		Assert.False(Part(View(rows[0]), "Shadow").activeSelf);
 		View(rows[0]).GetBounty();
-		Assert.Equal(200, StoredSC());
+		Assert.Equal(200, Game.Stored("SC"));
 
 		// The full cake is announced back in gameplay.
 		game.Run("call OverviewManager.SwapToGameplay", "wait 0.6");
@@ -75,13 +74,13 @@ public class ShowcaseTests
 		// Harvested just now: nothing to collect yet.
 		Assert.False(Part(View(young), "Shadow").activeSelf);
 		View(young).GetBounty();
-		Assert.Equal(200, StoredSC());
+		Assert.Equal(200, Game.Stored("SC"));
 
 		var fullView = View(full);
 		fullView.GetBounty();
 		fullView.GetBounty();
 		game.Wait(1);
-		Assert.Equal(250, StoredSC());
+		Assert.Equal(250, Game.Stored("SC"));
 		Assert.Contains("text SC: 250\n", game.Screen);
 		Assert.Contains("text BountyText: +50\n", game.Screen);
 		Assert.InRange((DateTime.Now - DbManager.get.GetTable<ExposedCake>().Single(r => r.id == full.id).lastHarvest).TotalSeconds, 0, 5);
@@ -91,7 +90,7 @@ public class ShowcaseTests
 		var spoiledView = View(spoiled);
 		spoiledView.GetBounty();
 		game.Wait(.6f);
-		Assert.Equal(270, StoredSC());
+		Assert.Equal(270, Game.Stored("SC"));
 		Assert.True(spoiledView == null);
 		Assert.DoesNotContain(DbManager.get.GetTable<ExposedCake>(), r => r.id == spoiled.id);
 		Assert.DoesNotContain(spoiled, DbManager.get.exposedCakes);
