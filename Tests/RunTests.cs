@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using GalnoDor;
 using UnityEngine;
 using UnityEngine.UI;
@@ -108,6 +110,7 @@ public class RunTests
 		db.currentState.Save();
 
 		for (int i = 0; i < 10; i++) game.TapAt(.97f);
+		Assert.DoesNotContain("TimeBar", game.Screen);
 		game.TapAt(.1f);
 		var cakeView = GameplayManager.get.currentCakeView;
 		var topping = GameplayManager.get.currentFinalTopping.transform;
@@ -117,6 +120,7 @@ public class RunTests
 		Assert.Equal(Sections()[^1].transform.position.y, topping.position.y, 2);
 		Assert.Equal(1, Count(game.Log, "Haptic Success"));
 		Assert.NotNull(Game.Find<GameTopping>());
+		Assert.Contains("image TimeBarFilling: time_bar_filling fill 0.98\n", game.Screen); // 0.1 s of 5 s drained
 		game.Run("tap 300 900", "tap 700 1200");
 		Assert.Equal(2, cakeView.GetComponentsInChildren<ParticleSystem>().Count(p => p.name.EndsWith("(Clone)")));
 
@@ -222,6 +226,56 @@ public class RunTests
 		game.Wait(1);
 		Assert.Equal(2, Count(game.Log, "SFX stackBlock"));
 		Assert.DoesNotContain("Haptic", game.Log);
+		Assert.DoesNotContain("Exception:", game.Log);
+	}
+
+	[Fact]
+	public void ScenePiecesDoTheirPart()
+	{
+		using var game = new Game(toGameplay: false);
+		while (Game.Find<GameplayManager>() == null) Engine.Step();
+		Assert.Null(Game.Find<DevPanel>()); // removed on wake, with its button
+		Assert.DoesNotContain("ShowHiddenButton", game.Screen);
+
+		Assert.Contains("text Message: Tap to stack!", game.Screen);
+		var pop = Game.Find<FeedbackMessage>();
+		var bubble = pop.container.transform;
+		Assert.Equal(0, bubble.localScale.x, 3);
+		game.Wait(.4f);
+		Assert.InRange(bubble.localScale.x, .4f, .6f);
+		game.Wait(.4f);
+		Assert.True(pop == null);
+		Assert.DoesNotContain("Tap to stack!", game.Screen);
+
+		var animator = Game.Find<animatePeople>().GetComponent<Animator>();
+		var parameters = (Dictionary<string, object>)typeof(Animator).GetField("parameters", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(animator);
+		Assert.Equal(1, parameters["anim"]);
+
+		// A tap on the TextureQuad (centre at -2,-2, 1.5 wide) at uv (.75, .25).
+		game.Run("tap 228 120");
+		var quad = Game.Find<PaintMesh>().transform.GetChild(0);
+		var mark = quad.GetChild(0);
+		Assert.Equal(.25f, mark.localPosition.x, 3);
+		Assert.Equal(-.1875f, mark.localPosition.y, 3); // y scaled by half the quad's width
+		Assert.Equal(.02f, mark.localScale.x, 3);
+
+		var hand = Game.Named<Image>("Hand");
+		Assert.Equal(1, hand.color.a);
+		game.Wait(1);
+		Assert.InRange(hand.color.a, .01f, .99f);
+
+		var record = Game.Find<RecordLine>();
+		for (int i = 0; i < 8; i++) game.TapAt(.97f); // with the tap above, nine placed
+		Engine.Step();
+		Assert.False(record.explosionParticles.isPlaying);
+		game.TapAt(.97f); // the 11th section, at 5, reaches the line
+		Engine.Step();
+		Assert.True(record.explosionParticles.isPlaying);
+		game.Wait(.6f);
+		Assert.Equal(0, record.lines.color.a);
+		Assert.Equal(0, record.recordText.color.a);
+		Assert.Equal(0, hand.color.a);
+		Assert.Equal(0, Game.Named<Image>("Line").color.a);
 		Assert.DoesNotContain("Exception:", game.Log);
 	}
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using GalnoDor;
 using UnityEngine;
 using Xunit;
@@ -54,5 +56,42 @@ public class UtilityTests
 	{
 		SystemInfo.operatingSystem = os;
 		Assert.Equal(accepted, new CheckDevice().isNewDevice());
+	}
+
+	static IEnumerator Nested(CoroutineManager manager, List<string> calls)
+	{
+		yield return 0;
+		yield return manager.WaitForSecondsThenCall(.75f, () => calls.Add("inner"));
+	}
+
+	[Fact]
+	public void CoroutineManagerWaitsForEachYieldAndStopsWithItsObject()
+	{
+		using var game = new Game();
+		var manager = GameFramework.coroutineManager;
+		var calls = new List<string>();
+		bool ready = false;
+		manager.WaitOneFrameThenCall(() => calls.Add("frame"));
+		manager.WaitUntilThenCall(() => ready, () => calls.Add("until"));
+		manager.WaitWhileThenCall(() => !ready, () => calls.Add("while"));
+		manager.WaitForSecondsThenCall(.5f, () => calls.Add("seconds"));
+		manager.WaitForSecondsRealtimeThenCall(.5f, () => calls.Add("realtime"));
+		manager.WaitThenCall(Nested(manager, calls), () => calls.Add("nested"));
+		Assert.Empty(calls);
+		Engine.Step();
+		Assert.Equal(new[] { "frame" }, calls);
+		ready = true;
+		Engine.Step();
+		game.Wait(.45f); // 29 frames
+		Assert.Equal(new[] { "frame", "until", "while" }, calls);
+		Engine.Step(); // the 30th frame: .5 s
+		game.Wait(.3f);
+		Assert.Equal(new[] { "frame", "until", "while", "seconds", "realtime", "inner", "nested" }, calls);
+
+		manager.WaitForSecondsThenCall(.1f, () => calls.Add("late"));
+		UnityEngine.Object.Destroy(manager.gameObject);
+		game.Wait(.3f);
+		Assert.DoesNotContain("late", calls);
+		Assert.DoesNotContain("Exception:", game.Log);
 	}
 }
