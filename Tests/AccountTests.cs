@@ -1,38 +1,31 @@
-using System;
-using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
 using GalnoDor;
 using GalnoDor.PlayFab;
-using PlayFab;
-using PlayFab.ClientModels;
 using SA.Common.Pattern;
+using UnityEngine;
 using Xunit;
 
 public class AccountTests
 {
-	/// <summary>An online game on a new install, past its fallback account (created 10 s after the start).</summary>
-	static Game LoggedIn()
+	/// <summary>
+	/// An online game on a new install, logged in. The game service's player is the device's, and
+	/// the backend keeps its accounts for the whole test run, so each test names a device of its own.
+	/// </summary>
+	static Game LoggedIn(string device, string data = null)
 	{
-		var game = new Game(online: true);
-		game.Wait(9);
+		var game = new Game(online: true, data: data, toGameplay: false);
+		SystemInfo.deviceName = device;
+		game.Wait(1.5f);
 		Assert.True(GameFramework.playFabManager.isLoggedIn);
 		return game;
 	}
 
-	/// <summary>
-	/// Calls a private method of the manager. The game-service sign-in comes while the device login
-	/// runs, so its detection is delayed and then dropped as already seen: no public path reaches Link
-	/// or ResolveConflicts.
-	/// </summary>
-	static void Call(string method, params object[] args) =>
-		typeof(PlayFabManager).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameFramework.playFabManager, args);
-
-	static void LinkGoogle(bool force, Action<PlayFabError> onError = null) =>
-		Call("Link", PlayFabManager.LoginMethod.GooglePlay, force, null, onError);
+	static string Google => "4/" + Singleton<UM_GameServiceManager>.Instance.Player.PlayerId;
+	static string Device => ObscuredPrefs.GetString("uniqueInstallationIdentifier");
 
 	[Fact]
-	public void DeviceLoginFallsBackToANewAccountAndARunSavesStatistics()
+	public void DeviceLoginGivesWayToTheGameServiceAccountAndARunSavesStatistics()
 	{
 		using (var offline = new Game())
 		{
@@ -42,18 +35,18 @@ public class AccountTests
 			Assert.DoesNotContain("PlayFab", offline.Log);
 		}
 
-		using var game = new Game(online: true);
+		using var game = LoggedIn("first");
 		var playFab = GameFramework.playFabManager;
-		string device = "LoginWithAndroidDeviceID " + ObscuredPrefs.GetString("uniqueInstallationIdentifier");
-		game.Wait(7.5f);
-		Assert.Contains(device + ": AccountNotFound", game.Log);
+		string account = playFab.accountInfo.AccountInfo.PlayFabId;
 		Assert.True(playFab.isInitialized);
-		Assert.False(playFab.isLoggedIn);
-		game.Wait(1);
-		Assert.Contains(device + ": created account " + playFab.accountInfo.AccountInfo.PlayFabId, game.Log);
+		Assert.Contains("LoginWithAndroidDeviceID " + Device + ": AccountNotFound", game.Log);
+		Assert.Contains("LoginWithGoogleAccount " + Google + ": created account " + account, game.Log);
+		Assert.Contains("LinkAndroidDeviceID " + Device + ": linked to account " + account, game.Log);
 
 		game.StackRun(.8f);
 		game.Wait(10);
+		// Past the fallback's timeout, which finds the device logged in and creates nothing.
+		Assert.Single(game.Log.Split('\n'), l => l.Contains(": created account"));
 		var data = playFab.accountInfo.UserData;
 		Assert.Equal(1u, playFab.accountInfo.UserDataVersion);
 		Assert.Contains("> Rank: 1", data["Progresion Info"].Value);
@@ -65,7 +58,7 @@ public class AccountTests
 	[Fact]
 	public void SaveDataSplitsLongValuesAndIsDroppedWhileRecovering()
 	{
-		using var game = LoggedIn();
+		using var game = LoggedIn("saver");
 		var playFab = GameFramework.playFabManager;
 		string value = new string('a', 10000) + new string('b', 10000) + new string('c', 5000);
 
@@ -84,39 +77,35 @@ public class AccountTests
 		Assert.Equal(1u, playFab.accountInfo.UserDataVersion);
 	}
 
+	/// <summary>
+	/// The game service signs in at every start, so every account here has its game-service link and
+	/// no play reaches ResolveConflicts: it is called as the detection of another account's link would.
+	/// </summary>
 	[Fact]
-	public void GameServiceLinkIsRefusedThenForcedAndAConflictIsAutoResolved()
+	public void ANextStartLogsInWithTheDeviceAndLinksTheGameServiceAndAConflictIsAutoResolved()
 	{
-		string first, google;
-		using (var game = LoggedIn())
+		string data, account;
+		using (var game = LoggedIn("second"))
 		{
-			first = GameFramework.playFabManager.accountInfo.AccountInfo.PlayFabId;
-			LinkGoogle(true);
-			google = "LinkGoogleAccount 4/" + Singleton<UM_GameServiceManager>.Instance.Player.PlayerId;
-			Assert.Matches(google + ": (linked to|moved from .* to) account " + first, game.Log);
+			data = game.Data;
+			account = GameFramework.playFabManager.accountInfo.AccountInfo.PlayFabId;
 		}
 
-		using (var game = LoggedIn())
+		using (var game = LoggedIn("second", data))
 		{
 			var playFab = GameFramework.playFabManager;
-			string second = playFab.accountInfo.AccountInfo.PlayFabId;
-			PlayFabError refused = null;
-			LinkGoogle(false, e => refused = e);
-			Assert.Equal(PlayFabErrorCode.LinkedAccountAlreadyClaimed, refused?.Error);
+			Assert.Contains("LoginWithAndroidDeviceID " + Device + ": logged in to account " + account, game.Log);
+			Assert.Contains("LinkGoogleAccount " + Google + ": already linked to account " + account, game.Log);
+			Assert.DoesNotContain(": created account", game.Log);
 
 			// Auto-resolution keeps the logged-in account and force-links this device to it.
 			bool? restore = null;
 			playFab.onRestoreData += force => restore = force;
-			Call("ResolveConflicts", PlayFabManager.LoginMethod.GooglePlay);
+			typeof(PlayFabManager).GetMethod("ResolveConflicts", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(playFab, new object[] { PlayFabManager.LoginMethod.GooglePlay });
 			Assert.True(restore);
-			Assert.Contains("LinkAndroidDeviceID " + ObscuredPrefs.GetString("uniqueInstallationIdentifier") + ": already linked to account " + second, game.Log);
+			Assert.Contains("LinkAndroidDeviceID " + Device + ": already linked to account " + account, game.Log);
 			playFab.SaveData("k", "v");
 			Assert.Contains("UpdateUserData k (1)", game.Log);
-
-			LinkGoogle(true);
-			Assert.Contains(google + ": moved from account " + first + " to account " + second, game.Log);
-			playFab.ForceUpdateAccountInfo(null);
-			Assert.Contains(LoginIdentityProvider.GooglePlay, playFab.accountInfo.PlayerProfile.LinkedAccounts.Select(a => a.Platform));
 			Assert.DoesNotContain("Exception:", game.Log);
 		}
 	}

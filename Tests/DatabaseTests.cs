@@ -15,6 +15,7 @@ public class DatabaseTests
 	}
 
 	const string SC = "SELECT amount FROM Currency WHERE code = 'SC'";
+	const string PlayedTime = "SELECT totalPlayedTime FROM UserSettings";
 
 	[Fact]
 	public void FirstStartPreparesTheDatabaseAndWhatARunSavesIsThereAtTheNextStart()
@@ -28,6 +29,7 @@ public class DatabaseTests
 			var db = DbManager.get;
 			Assert.Equal((2, 4, 3, 3, 10), (db.currencies.Count, db.cakes.Count, db.finalToppings.Count, db.shelfs.Length, db.ranks.Count));
 			Assert.Equal("cake_vanilla", db.currentState.currentCake);
+			Assert.Equal(1, db.userSettings.sessionNumber);
 
 			first.Run("call SettingsPanel.AllowVibration");
 			first.StackRun(.8f);
@@ -35,12 +37,14 @@ public class DatabaseTests
 			first.Run("call CurrencyManager.AddCurrency SC 50", "key T", "key T", "key T");
 			first.Quit();
 			// quit stores the played time
-			Assert.True(Sql<double>(data, "SELECT totalPlayedTime FROM UserSettings") > 0);
+			Assert.True(Sql<double>(data, PlayedTime) > 0);
 			Assert.DoesNotContain("Exception:", first.Log);
 		}
 
+		double played = Sql<double>(data, PlayedTime);
 		using var second = new Game(data: data);
 		var again = DbManager.get;
+		Assert.Equal(2, again.userSettings.sessionNumber);
 		Assert.Equal(250, again.currencies.Single(c => c.code == "SC").amount);
 		Assert.Equal((2, 30f), (again.currentState.currentRank, again.currentState.currentRankExp));
 		Assert.Equal("ov_cake_vanilla", Assert.Single(again.exposedCakes).idName);
@@ -48,6 +52,8 @@ public class DatabaseTests
 		Assert.Contains("text SC: 250", second.Screen);
 		Assert.Contains("text Rank: 2", second.Screen);
 		Assert.DoesNotContain("Exception:", second.Log);
+		second.Quit();
+		Assert.True(Sql<double>(data, PlayedTime) > played);
 	}
 
 	[Fact]
@@ -75,7 +81,8 @@ public class DatabaseTests
 			Assert.Contains("The DB is older than the app", game.Log);
 			Assert.Equal(200, Sql<int>(data, SC));
 			Assert.Equal(5.0, Sql<double>(data, "SELECT value FROM GameSettings WHERE idName = 'DatabaseVersion'"));
-			Assert.NotNull(Game.Find<GameplayManager>());
+			Assert.Equal(1, Sql<int>(data, "SELECT sessionNumber FROM UserSettings"));
+			Assert.Contains("text SC: 200\n", game.Screen);
 			Assert.DoesNotContain("Exception:", game.Log);
 		}
 	}

@@ -25,13 +25,14 @@ public sealed class Game : IDisposable
 	{
 		Data = data ?? Directory.CreateTempSubdirectory("galnodor").FullName;
 		Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + web.Value.Port : null);
-		// The database is prepared, and the backend's client session kept, once per process run; each
-		// test game is a new run.
+		// The database is prepared, and the backend's client session and the game service's sign-in
+		// kept, once per process run; each test game is a new run.
 		typeof(DbManagerBase).GetField("databasePrepared", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 		typeof(PlayFab.PlayFabClientAPI).GetField("session", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		typeof(SA.Common.Pattern.Singleton<UM_GameServiceManager>).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		System.Console.SetOut(log);
 		Host.Start(Data, 1);
-		if (toGameplay) Run("wait 2.1");
+		if (toGameplay) Run("wait 1.1");
 	}
 
 	public string Log => log.ToString();

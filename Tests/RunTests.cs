@@ -56,11 +56,14 @@ public class RunTests
 		Assert.Equal(15, background.GetChild(3).localPosition.y);
 		Assert.Matches("^(Cloud|Balloon)", background.GetChild(3).name);
 		Assert.True(Camera.main.transform.position.y > camera + 8);
+		// The rainbow's alpha climbs to .8 at level 4.
+		for (int i = 21; i <= 40; i++) game.Run("key K");
+		Assert.Equal(.8f, rotator.main.startColor.a);
 
-		game.TapAt(.1f);
+		game.Run("tap");
 		var sections = Sections();
 		Assert.True(building.endGame);
-		Assert.Equal(21, sections.Length);
+		Assert.Equal(41, sections.Length);
 		Assert.Equal(.25f, sections[^1].transform.localScale.x);
 		for (int i = 1; i < sections.Length; i++)
 			Assert.True(sections[i].transform.localScale.x <= sections[i - 1].transform.localScale.x);
@@ -72,7 +75,9 @@ public class RunTests
 	{
 		using var game = new Game();
 		var manager = Game.Find<GameplayManager>();
-		for (int i = 0; i < 3; i++) game.TapAt(.97f);
+		// At rank 2 the first star, and so the pass line, is at 6 sections: 5 fall.
+		DbManager.get.currentState.currentRank = 2;
+		for (int i = 0; i < 4; i++) game.TapAt(.97f);
 		game.TapAt(.1f);
 		var top = Sections()[^1].transform;
 		float y = top.position.y;
@@ -237,13 +242,22 @@ public class RunTests
 		Assert.Null(Game.Find<DevPanel>()); // removed on wake, with its button
 		Assert.DoesNotContain("ShowHiddenButton", game.Screen);
 
+		// The bubble pops in over .75 s, holds, shrinks away over 1.75 s from 1 s, and is then
+		// removed; the hint's hand fades from 1 s.
 		Assert.Contains("text Message: Tap to stack!", game.Screen);
 		var pop = Game.Find<FeedbackMessage>();
 		var bubble = pop.container.transform;
+		var hand = Game.Named<Image>("Hand");
 		Assert.Equal(0, bubble.localScale.x, 3);
+		Assert.Equal(1, hand.color.a);
 		game.Wait(.4f);
 		Assert.InRange(bubble.localScale.x, .4f, .6f);
-		game.Wait(.4f);
+		game.Wait(.5f);
+		Assert.Equal(1, bubble.localScale.x, 3);
+		game.Wait(1);
+		Assert.InRange(bubble.localScale.x, .1f, .4f);
+		Assert.InRange(hand.color.a, .01f, .99f);
+		game.Wait(.9f);
 		Assert.True(pop == null);
 		Assert.DoesNotContain("Tap to stack!", game.Screen);
 
@@ -258,11 +272,6 @@ public class RunTests
 		Assert.Equal(.25f, mark.localPosition.x, 3);
 		Assert.Equal(-.1875f, mark.localPosition.y, 3); // y scaled by half the quad's width
 		Assert.Equal(.02f, mark.localScale.x, 3);
-
-		var hand = Game.Named<Image>("Hand");
-		Assert.Equal(1, hand.color.a);
-		game.Wait(1);
-		Assert.InRange(hand.color.a, .01f, .99f);
 
 		var record = Game.Find<RecordLine>();
 		for (int i = 0; i < 8; i++) game.TapAt(.97f); // with the tap above, nine placed

@@ -281,13 +281,11 @@ public class BuildingManager : MonoBehaviour
 
         List<Star> stars = DbManager.get.stars;
         int minToLose = stars[0].star1Height;
-        // Starts at 1 and stops before the last entry, unlike the star lookups elsewhere, which
-        // read the next entry's thresholds.
-        for (int i = 1; i < stars.Count - 1; i++)
+        for (int i = 0; i < stars.Count - 1; i++)
         {
             if (DbManager.get.currentState.currentRank > stars[i].rank)
             {
-                minToLose = stars[i].star1Height;
+                minToLose = stars[i + 1].star1Height;
             }
         }
 
@@ -569,8 +567,8 @@ public class BuildingManager : MonoBehaviour
             rainbowRotator.Play();
         }
 
-        // Level 4 and levels above 6 fall to default and keep full alpha; level 0 stops the
-        // system.
+        // The alpha climbs with the level up to 0.8 at level 4, and levels above stay at full
+        // alpha; level 0 stops the system.
         switch (level)
         {
             case 1:
@@ -582,7 +580,7 @@ public class BuildingManager : MonoBehaviour
             case 3:
                 newCol.a = .6f;
                 break;
-            case 5:
+            case 4:
                 newCol.a = .8f;
                 break;
             case 6:

@@ -11,14 +11,12 @@ public class FeedbackMessage : MonoBehaviour {
     private AnimationCurve curve;
     private void OnEnable()
     {
-        // Scales in from zero with the curve; the message object is destroyed when the tween ends.
+        // Scales in from zero with the curve, then shrinks away; the message object is destroyed
+        // when the shrink ends.
         container.transform.DOScale(Vector3.zero, .75f).From().OnComplete(() =>
         {
-            container.transform.DOScale(0, 1.75f).SetDelay(.25f);
-        }).SetEase(curve).OnComplete(() => 
-        {
-            Destroy(this.gameObject);
-        });
+            container.transform.DOScale(0, 1.75f).SetDelay(.25f).OnComplete(() => Destroy(this.gameObject));
+        }).SetEase(curve);
         
     }
 }

@@ -17,9 +17,8 @@ public class LoadingManager : MonoBehaviour
         // Holds the loaded scene back so the bar can finish filling before the switch.
         loading.allowSceneActivation = false;
 
-        // The bar always takes 2 seconds, whatever loadingDuration says, and activation waits for
-        // it.
-        DOTween.To(() => foregroundLoader.fillAmount, x => foregroundLoader.fillAmount = x, 1, 2f).SetEase(Ease.Linear).OnComplete(() => loading.allowSceneActivation = true);
+        // Activation waits for the bar to fill.
+        DOTween.To(() => foregroundLoader.fillAmount, x => foregroundLoader.fillAmount = x, 1, loadingDuration).SetEase(Ease.Linear).OnComplete(() => loading.allowSceneActivation = true);
 
         //GameAnalytics Game Starts
         GameAnalytics.Initialize();

@@ -107,8 +107,8 @@ namespace GalnoDor
 		void OnDestroy()
 		{
 			chrono.Stop();
-			// Stores only the time of this run, which replaces the earlier total.
-			dbManager.userSettings.totalPlayedTime = (float)chrono.Elapsed.TotalSeconds;
+			// Adds the time of this run to the stored total.
+			dbManager.userSettings.totalPlayedTime += (float)chrono.Elapsed.TotalSeconds;
 		}
 
 

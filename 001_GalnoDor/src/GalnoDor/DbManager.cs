@@ -128,12 +128,13 @@ namespace GalnoDor {
 		}
 
 		/// <summary>
-		/// Discards all player progress. Stamps the app version so the check stops firing, then
-		/// reloads scene 0 so tables are read again.
+		/// Discards all player progress and reads the tables again. Stamps the app version so the
+		/// check stops firing, then reloads scene 0.
 		/// </summary>
 		public void UpdateDB() {
 			File.Delete(DbManagerBase.persistentDbPath);
 			base.sqlManager.Initialize(true);
+			PreloadTables ();
 
 			var newGameRefresh = gameSettings.Find (x => x.idName.Equals("DatabaseVersion"));
 			newGameRefresh.value = float.Parse (Application.version);
@@ -146,7 +147,8 @@ namespace GalnoDor {
 			_currentState = base.GetTable<CurrentState>()[0];
 			_cakes = base.GetTable<Cake>();
 			_deployedSatellites = base.GetTable<ExposedCake>();
-			_gameSettings = base.GetTable<GameSettings>();
+			// Read again through gameSettings, which counts the session in the current user settings.
+			_gameSettings = null; _userSettings = null;
 			_finalToppings = base.GetTable<FinalTopping>();
 			// The UserSettings table is read only when DatabaseVersion is above 4.
 			if (gameSettings.Find (x => x.idName.Equals("DatabaseVersion")).value > 4f) {

@@ -755,8 +755,7 @@ namespace GalnoDor.PlayFab
             onStrongLoginDetected?.Invoke(method);
 
             // Each method is handled only once per session, and later reconnects are skipped. A
-            // delayed retry already has the method in the list, so it returns here without acting
-            // again.
+            // delayed retry takes the method off the list first, so it acts then.
             if (strongLoginsDetected.Contains(method))
             {
                 return;
@@ -815,6 +814,7 @@ namespace GalnoDor.PlayFab
 
             yield return new WaitUntil(() => waitUntil());
 
+            strongLoginsDetected.Remove(method);
             OnStrongLoginDetected(method);
         }
 
