@@ -108,7 +108,7 @@ public class ExposedCakeView : MonoBehaviour
 
     IEnumerator InternetCheck()
     {
-        UnityWebRequest request = UnityWebRequest.Get("http://google.com" );
+        using UnityWebRequest request = UnityWebRequest.Get("http://google.com" );
 
         yield return request.Send();
  

@@ -84,7 +84,7 @@ public class OverviewManager : MonoBehaviour {
     
     private IEnumerator InternetCheck(Action callback = null)
     {
-        UnityWebRequest request = UnityWebRequest.Get("http://google.com" );
+        using UnityWebRequest request = UnityWebRequest.Get("http://google.com" );
 
         yield return request.Send();
  

@@ -61,7 +61,7 @@ namespace GalnoDor
                 callback(false);
                 yield break;
             }
-            UnityWebRequest request = UnityWebRequest.Get("http://google.com");
+            using UnityWebRequest request = UnityWebRequest.Get("http://google.com");
             yield return request.Send();
             // Any request error counts as no connection.
             callback(request.error == null);

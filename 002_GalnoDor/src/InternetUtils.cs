@@ -26,7 +26,7 @@ namespace GalnoDor
 				callback(false);
 				yield break;
 			}
-			var request = UnityWebRequest.Get ("http://google.com");
+			using var request = UnityWebRequest.Get ("http://google.com");
 			yield return request.Send();
 			callback(request.error == null);
 			yield break;
@@ -34,7 +34,7 @@ namespace GalnoDor
 		public delegate void GetIpCallback (string ip);
 
 		/// <summary>
-		/// The callback gets null when there is no connection or on a network error.
+		/// The callback gets null when there is no connection or on a request error.
 		/// </summary>
 		public static void GetIp(GetIpCallback callback){
 			CheckConnectionCallback OnChecked = delegate (bool available) {
@@ -49,11 +49,11 @@ namespace GalnoDor
 		}
 
 		static IEnumerator GetIpCoroutine(GetIpCallback callback){
-			var request = UnityWebRequest.Get ("http://icanhazip.com");
+			using var request = UnityWebRequest.Get ("http://icanhazip.com");
 			yield return request.Send();
 			if (callback != null) {
-				// The trimmed body is the address; only network errors give null.
-				callback (request.isNetworkError ? null : request.downloadHandler.text.Trim());
+				// The trimmed body is the address; any request error gives null.
+				callback (request.error != null ? null : request.downloadHandler.text.Trim());
 			}
 			yield break;
 		}

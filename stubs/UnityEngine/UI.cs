@@ -72,10 +72,11 @@ namespace UnityEngine.SceneManagement
 namespace UnityEngine.Networking
 {
     /// <summary>A real HTTP GET through System.Net.Http, through the proxy that http_proxy names. A device
-    /// with no network fails at once.</summary>
-    public sealed class UnityWebRequest
+    /// with no network fails at once. Dispose releases the HTTP client.</summary>
+    public sealed class UnityWebRequest : IDisposable
     {
         readonly string url;
+        HttpClient client;
         Task<HttpResponseMessage> task;
         string body;
 
@@ -84,7 +85,6 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
 
         public string error { get; private set; }
-        public bool isNetworkError { get; private set; }
         public DownloadHandler downloadHandler { get; private set; }
 
         public AsyncOperation Send()
@@ -96,7 +96,7 @@ namespace UnityEngine.Networking
             }
             var proxy = Environment.GetEnvironmentVariable("http_proxy");
             var handler = new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), Proxy = string.IsNullOrEmpty(proxy) ? null : new WebProxy(proxy) };
-            var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
+            client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(10) };
             task = client.GetAsync(url);
             return new WebOperation(this);
         }
@@ -119,9 +119,10 @@ namespace UnityEngine.Networking
         void Finish(string text, string err)
         {
             error = err;
-            isNetworkError = text == null;
             downloadHandler = new DownloadHandler(text ?? "");
         }
+
+        public void Dispose() => client?.Dispose();
 
         sealed class WebOperation : AsyncOperation
         {
