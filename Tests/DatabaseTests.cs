@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using GalnoDor;
@@ -84,6 +85,13 @@ public class DatabaseTests
 			Assert.Equal(1, Sql<int>(data, "SELECT sessionNumber FROM UserSettings"));
 			Assert.Contains("text SC: 200\n", game.Screen);
 			Assert.DoesNotContain("Exception:", game.Log);
+
+			// A device whose locale writes decimals with a comma reads the same version.
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			Application.version = "5.0";
+			try { Assert.False(DbManager.get.CheckDBNeedToBeUpdated()); }
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 	}
 

@@ -68,6 +68,8 @@ public class ShopTests
 		using var game = new Game();
 		var cherry = GameplayManager.get.currentFinalTopping;
 		Assert.Equal("topping_cherry(Clone)", cherry.name);
+		// A topping may list a price for each level; the first is the purchase price.
+		DbManager.get.finalToppings[1].prices = "50;80;120";
 		game.Run("call FinalToppingPanel.NextSat");
 		Assert.Equal("Candle", Text("ToppingName"));
 		Assert.Equal("50", Text("ToppingPrice"));

@@ -83,7 +83,7 @@ public class AudioManager : MonoBehaviour
 
     public void MenuButton()
     {
-        SoundManager.PlaySFX(arrow, false, 0, float.MaxValue, float.MaxValue, new Vector3(), null, SoundDuckingSetting.DoNotDuck);
+        SoundManager.PlaySFX(menus, false, 0, float.MaxValue, float.MaxValue, new Vector3(), null, SoundDuckingSetting.DoNotDuck);
     }
 
     public void ArrowButton()

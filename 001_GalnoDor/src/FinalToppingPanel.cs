@@ -94,7 +94,7 @@ public class FinalToppingPanel : MonoBehaviour {
 		}
 
 		// popularity holds one ';'-separated value per level; "1;2.5;4" at level 2 shows " + 2.5".
-		popularityText.text = " + " + float.Parse(currentFinalTopping.popularity.Split (';') [currentFinalTopping.currentLevel-1].Trim()).ToString();
+		popularityText.text = " + " + float.Parse(currentFinalTopping.popularity.Split (';') [currentFinalTopping.currentLevel-1].Trim(), System.Globalization.CultureInfo.InvariantCulture).ToString();
 
 		powerSlider.value = currentFinalTopping.currentLevel-1;
 		UpdateState ();
@@ -106,11 +106,11 @@ public class FinalToppingPanel : MonoBehaviour {
 				transactionsPanel.SetActive (true);
 				buyButton.gameObject.SetActive (true);
 				infoPanel.SetActive (true);
-				pricesText.text = currentFinalTopping.prices;
+				pricesText.text = currentFinalTopping.prices.Split (';')[0].Trim();
 				lockedInfoPanel.SetActive (false);
 				pricesText.gameObject.SetActive (true);
 				selectedText.gameObject.SetActive (false);
-				int priceBuy = int.Parse (currentFinalTopping.prices);
+				int priceBuy = int.Parse (currentFinalTopping.prices.Split (';')[0].Trim());
 				buyButton.interactable = CurrencyManager.get.GetCurrency ("SC") >= priceBuy;
 				if (!buyButton.interactable) {
 					buyButton.image.color = disabledColor;

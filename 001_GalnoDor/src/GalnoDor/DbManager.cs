@@ -118,7 +118,7 @@ namespace GalnoDor {
 
 			// Both versions are compared as single floats; for example, app "1.3" is newer than a
 			// stored 1.2.
-			if (float.Parse (Application.version) > fileVersion) {
+			if (float.Parse (Application.version, System.Globalization.CultureInfo.InvariantCulture) > fileVersion) {
 				print ("The DB is older than the app, lets do some compatibility tweaks!");
 				UpdateDB ();
 				return true;
@@ -137,7 +137,7 @@ namespace GalnoDor {
 			PreloadTables ();
 
 			var newGameRefresh = gameSettings.Find (x => x.idName.Equals("DatabaseVersion"));
-			newGameRefresh.value = float.Parse (Application.version);
+			newGameRefresh.value = float.Parse (Application.version, System.Globalization.CultureInfo.InvariantCulture);
 			newGameRefresh.Save ();
 			SceneManager.LoadScene (0);
 		}
