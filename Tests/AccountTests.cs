@@ -32,7 +32,12 @@ public class AccountTests
 			offline.Wait(6);
 			Assert.True(GameFramework.playFabManager.isInitialized);
 			Assert.False(GameFramework.playFabManager.isLoggedIn);
-			Assert.DoesNotContain("PlayFab", offline.Log);
+			Assert.DoesNotContain(": logged in", offline.Log);
+
+			// The connection comes back: the next try logs the device in, on the fallback account.
+			offline.GoOnline();
+			offline.Wait(20);
+			Assert.True(GameFramework.playFabManager.isLoggedIn);
 		}
 
 		using var game = LoggedIn("first");
@@ -106,6 +111,14 @@ public class AccountTests
 			Assert.Contains("LinkAndroidDeviceID " + Device + ": already linked to account " + account, game.Log);
 			playFab.SaveData("k", "v");
 			Assert.Contains("UpdateUserData k (1)", game.Log);
+
+			// Each time the session expires, the device logs in to the same account again.
+			for (int i = 0; i < 2; i++)
+			{
+				Game.EndBackendSession();
+				game.Wait(6);
+				Assert.True(playFab.isLoggedIn);
+			}
 			Assert.DoesNotContain("Exception:", game.Log);
 		}
 	}

@@ -24,15 +24,27 @@ public sealed class Game : IDisposable
 	public Game(bool online = false, string data = null, bool toGameplay = true)
 	{
 		Data = data ?? Directory.CreateTempSubdirectory("galnodor").FullName;
-		Environment.SetEnvironmentVariable("http_proxy", online ? "http://127.0.0.1:" + web.Value.Port : null);
+		Environment.SetEnvironmentVariable("http_proxy", online ? Proxy : null);
 		// The database is prepared, and the backend's client session and the game service's sign-in
 		// kept, once per process run; each test game is a new run.
 		typeof(DbManagerBase).GetField("databasePrepared", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		typeof(PlayFab.PlayFabClientAPI).GetField("session", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+		EndBackendSession();
 		typeof(SA.Common.Pattern.Singleton<UM_GameServiceManager>).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 		System.Console.SetOut(log);
 		Host.Start(Data, 1);
 		if (toGameplay) Run("wait 1.1");
+	}
+
+	static string Proxy => "http://127.0.0.1:" + web.Value.Port;
+
+	/// <summary>The backend's client session ends, as when it expires.</summary>
+	public static void EndBackendSession() => typeof(PlayFab.PlayFabClientAPI).GetField("session", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+
+	/// <summary>The device's network comes back, with the stand-in for the web hosts behind it.</summary>
+	public void GoOnline()
+	{
+		Environment.SetEnvironmentVariable("http_proxy", Proxy);
+		Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 	}
 
 	public string Log => log.ToString();

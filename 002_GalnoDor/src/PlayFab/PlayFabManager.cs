@@ -145,11 +145,12 @@ namespace GalnoDor.PlayFab
                 {
                     isCheckingConnection = false;
                     // With no connection, initialization is still signalled so the game can start
-                    // offline. The loop tries again on its next pass.
+                    // offline. The loop tries again retryTime later.
                     if (!available)
                     {
                         OnInitialized();
                         Log("No Connection, calling OnInitialized()", LogType.Log);
+                        GameFramework.coroutineManager.WaitForSecondsThenCall(retryTime, () => isLoggingIn = false);
                         return;
                     }
 
@@ -275,17 +276,9 @@ namespace GalnoDor.PlayFab
             Log("Logged in to PlayFab successfully using " + method);
             loginMethod = method;
             // The LoginResult is passed as custom data so OnGetAccountInfoSuccess can reach the
-            // login's callback holder and its NewlyCreated flag.
-            GetAccountInfo(_result =>
-            {
-                // OnGetAccountInfoSuccess runs only when the player ID changes. Logging in again
-                // to the same account leaves isLoggingIn set and never calls the holder's success
-                // callback.
-                if (accountInfo == null || accountInfo.AccountInfo.PlayFabId != _result.InfoResultPayload.AccountInfo.PlayFabId)
-                {
-                    OnGetAccountInfoSuccess(_result);
-                }
-            }, result);
+            // login's callback holder and its NewlyCreated flag, also when the login is to the
+            // same account again.
+            GetAccountInfo(OnGetAccountInfoSuccess, result);
         }
         #endregion
 
@@ -378,6 +371,12 @@ namespace GalnoDor.PlayFab
         
         void OnGetAccountInfoError(PlayFabError error)
         {
+            // After a login the custom data is the LoginResult, which carries the callback holder.
+            var loginResult = error.CustomData as LoginResult;
+            if (loginResult != null)
+            {
+                error.CustomData = loginResult.CustomData;
+            }
             OnLoginError(error, loginMethod);
         }
 
