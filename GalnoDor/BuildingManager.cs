@@ -217,7 +217,7 @@ public class BuildingManager : MonoBehaviour
 
         // Must run before currentMaxScale is overwritten, since it compares the previous limit
         // with the new width.
-        scoreManager.CheckAcuracy(currentMaxScale, currentPreSection.transform.localScale.x);
+        scoreManager.CheckAccuracy(currentMaxScale, currentPreSection.transform.localScale.x);
         currentMaxScale = currentPreSection.transform.localScale.x;
 
         if (isPerfect)
@@ -399,12 +399,12 @@ public class BuildingManager : MonoBehaviour
             }
         }
 
-        int currentStarls = 0;
+        int currentStars = 0;
         for (var i = 0; i < minToLose.Length; i++)
         {
             if (finalScore >= minToLose[i])
             {
-                currentStarls++;
+                currentStars++;
             }
         }
 
@@ -417,10 +417,10 @@ public class BuildingManager : MonoBehaviour
         ExposedCake exposedCake = new ExposedCake();
         exposedCake.incomePerHour = income;
         exposedCake.durability = hourSeconds;
-        exposedCake.stars = currentStarls;
+        exposedCake.stars = currentStars;
 
         GameplayManager.get.resultsPanel.gameObject.SetActive(true);
-        GameplayManager.get.resultsPanel.SetupResults(totalPoints, finalScore, currentStarls, hourIncome);
+        GameplayManager.get.resultsPanel.SetupResults(totalPoints, finalScore, currentStars, hourIncome);
 
         bool spawn = false;
         Shelf shelf = DbManager.get.shelfs[0];
@@ -496,11 +496,11 @@ public class BuildingManager : MonoBehaviour
         DbManager.get.SaveStatisticsToPlayFab(0f);
     }
 
-    private void Vibrate(bool newDev, bool succes)
+    private void Vibrate(bool newDev, bool success)
     {
         if (DbManager.get.userSettings.allowVibration && newDev)
         {
-            if (succes)
+            if (success)
             {
                 MMVibrationManager.Haptic(HapticTypes.Success);
             }

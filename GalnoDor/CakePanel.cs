@@ -266,7 +266,7 @@ public class CakePanel : MonoBehaviour
         // currency changes.
         if ( CurrencyManager.get.GetCurrency("HC") >= price )
         {
-            CurrencyManager.get.SubstractCurrency("HC", price);
+            CurrencyManager.get.SubtractCurrency("HC", price);
             currentViewRocket.purchased = true;
             currentViewRocket.Save();
 
@@ -282,7 +282,7 @@ public class CakePanel : MonoBehaviour
 
         if (CurrencyManager.get.GetCurrency("SC") >= price)
         {
-            CurrencyManager.get.SubstractCurrency("SC", price);
+            CurrencyManager.get.SubtractCurrency("SC", price);
             // Level goes up only after payment; the next refresh reads the new price and text
             // entries.
             currentViewRocket.currentLevel++;

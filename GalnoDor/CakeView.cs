@@ -75,9 +75,9 @@ public class CakeView : MonoBehaviour
     public void StartToppingGame()
     {
         // Capped at 25 sections, so the zoom out grows by at most 5 units (25 × 0.2).
-        int totalSech = Mathf.Clamp(this.GetComponentsInChildren<RocketSection>().Length, 0, 25);
-        float finalOrtSize = Camera.main.orthographicSize + (totalSech * .2f);
-        Camera.main.DOOrthoSize(finalOrtSize, 3.5f);
+        int totalSections = Mathf.Clamp(this.GetComponentsInChildren<RocketSection>().Length, 0, 25);
+        float finalOrthoSize = Camera.main.orthographicSize + (totalSections * .2f);
+        Camera.main.DOOrthoSize(finalOrthoSize, 3.5f);
     }
 
     public void AboutToExplode()

@@ -94,7 +94,7 @@ public class CurrencyManager : MonoBehaviour
             
 
 
-    public void SubstractCurrency(string code, int amount)
+    public void SubtractCurrency(string code, int amount)
     {
         SetCurrency(code, GetCurrency(code) - amount);
     }

@@ -40,8 +40,8 @@ public class ExposedCakeView : MonoBehaviour
     public Sprite[] edgesByLevel;
     private int bounty = 0;
     private bool ShadowAnim = true;
-    private Vector2 orbitalHeighCorrection;
-    private Vector2 heighDifference;
+    private Vector2 orbitalHeightCorrection;
+    private Vector2 heightDifference;
     bool readyToGetBounty = false;
     WaitForSeconds waitMinute;
     private bool aboutToBeDestroyed;
@@ -78,7 +78,7 @@ public class ExposedCakeView : MonoBehaviour
 
         // Lifetime earnings, truncated: 12.5 per hour × 3 durability = 37.5, shown as "37$".
         priceTagText.text = ((int)(cake.incomePerHour * cake.durability)).ToString()+"$";
-        imageContainer.anchoredPosition = heighDifference;
+        imageContainer.anchoredPosition = heightDifference;
         imageContainer.transform.localScale = Vector3.one*UnityEngine.Random.Range(.9f, 1f);
         imageShadow.gameObject.SetActive(false);
         

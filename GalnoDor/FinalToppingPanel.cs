@@ -77,7 +77,7 @@ public class FinalToppingPanel : MonoBehaviour {
 			// Only a purchased, unlocked topping is applied and saved as current. Browsing any
 			// other topping changes only the display.
 			if (GetCurrentState ().Equals (ProgressionState.Selected)) {
-				GameplayManager.get.MakeOrReplaceFinalToping (currentFinalTopping);
+				GameplayManager.get.MakeOrReplaceFinalTopping (currentFinalTopping);
 				GalnoDor.DbManager.get.currentState.currentFinalTopping = currentFinalTopping.idName;
 				GalnoDor.DbManager.get.currentState.Save ();
 			}
@@ -174,7 +174,7 @@ public class FinalToppingPanel : MonoBehaviour {
 		// entry. This throws once the level passes the last price.
 		int priceUpgrade = int.Parse (currentFinalTopping.prices.Split (';')[currentFinalTopping.currentLevel].Trim());
 		if (CurrencyManager.get.GetCurrency ("SC") >= priceUpgrade) {
-			CurrencyManager.get.SubstractCurrency ("SC", priceUpgrade);
+			CurrencyManager.get.SubtractCurrency ("SC", priceUpgrade);
 			currentFinalTopping.currentLevel++;
 			currentFinalTopping.Save ();
 			SetupSatInfo ();
@@ -186,7 +186,7 @@ public class FinalToppingPanel : MonoBehaviour {
 		int priceBuy = int.Parse (currentFinalTopping.prices.Split (';')[0].Trim());
 		// If funds are short, nothing is charged and the panel is not refreshed.
 		if (CurrencyManager.get.GetCurrency ("SC") >= priceBuy) {
-			CurrencyManager.get.SubstractCurrency ("SC", priceBuy);
+			CurrencyManager.get.SubtractCurrency ("SC", priceBuy);
 			currentFinalTopping.purchased = true;
 			currentFinalTopping.Save ();
 			SetupSatInfo ();

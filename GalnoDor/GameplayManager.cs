@@ -115,7 +115,7 @@ public class GameplayManager : MonoBehaviour
 
         GameAnalytics.NewProgressionEvent( GAProgressionStatus.Start , "game");
 
-        MakeOrReplaceFinalToping(DbManager.get.GetCurrentTopping());
+        MakeOrReplaceFinalTopping(DbManager.get.GetCurrentTopping());
     }
 
     IEnumerator PreLoadOverView()
@@ -134,7 +134,7 @@ public class GameplayManager : MonoBehaviour
         currentFinalTopping.gameObject.SetActive(true);
     }
 
-    public void MakeOrReplaceFinalToping (FinalTopping topping)
+    public void MakeOrReplaceFinalTopping (FinalTopping topping)
     {
         // Only one final topping exists at a time; the old one is removed before the new one is
         // made.

@@ -62,7 +62,7 @@ namespace GalnoDor
 
 		private const string phpPassword = "PHP_PASSWORD_PLACEHOLDER";
 
-		public delegate void ConnectToPhpCallabck(UnityWebRequest request);
+		public delegate void ConnectToPhpCallback(UnityWebRequest request);
 
 		#endregion
 	}

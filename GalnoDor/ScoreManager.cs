@@ -20,7 +20,7 @@ public class ScoreManager : MonoBehaviour
     /// Counts the placed section; a width within perfectMargin of the previous limit is perfect,
     /// which BuildingManager reads right after this call.
     /// </summary>
-    public void CheckAcuracy(float previousMax, float width)
+    public void CheckAccuracy(float previousMax, float width)
     {
         currentScore++;
         pointsText.text = currentScore.ToString();

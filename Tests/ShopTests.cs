@@ -27,7 +27,7 @@ public class ShopTests
 		Assert.False(Button("UpgradeCake").interactable);
 
 		// Too little hard currency: the button is off and a purchase is refused.
-		game.Run("call CurrencyManager.SubstractCurrency HC 15", "call CakePanel.NextRocket");
+		game.Run("call CurrencyManager.SubtractCurrency HC 15", "call CakePanel.NextRocket");
 		Assert.Equal("Chocolate cake", Text("CakeName"));
 		Assert.Equal("20", Text("CakePrice"));
 		Assert.False(Button("BuyCake").interactable);
@@ -109,7 +109,7 @@ public class ShopTests
 		game.Wait(.3f);
 		Assert.Equal("250", Text("SC"));
 
-		game.Run("call CurrencyManager.SubstractCurrency HC 10", "wait 0.6");
+		game.Run("call CurrencyManager.SubtractCurrency HC 10", "wait 0.6");
 		Assert.Equal(20, Game.Stored("HC"));
 		Assert.Equal("20", Text("HC"));
 

@@ -104,7 +104,7 @@ namespace GalnoDor.PlayFab
         public delegate void OnRestoreData(bool forceRestore);
         public event OnRestoreData onRestoreData;
 
-        public delegate void OnStrongLoginDetectedDelegate(LoginMethod loginMehtod);
+        public delegate void OnStrongLoginDetectedDelegate(LoginMethod loginMethod);
         public event OnStrongLoginDetectedDelegate onStrongLoginDetected;
 
         void Start()
@@ -470,7 +470,7 @@ namespace GalnoDor.PlayFab
             OnStrongLoginDetected(method);
         }
 
-        void InitiaizeFacebookConnection()
+        void InitializeFacebookConnection()
         {
         }
 
@@ -1007,13 +1007,13 @@ namespace GalnoDor.PlayFab
                 // chunks, so its key is dropped from the upload.
                 int keyLength = Mathf.CeilToInt(strLength / (float)MAX_USER_DATA_SIZE);
 
-                string remaningStr = curKeyVal.Value;
+                string remainingStr = curKeyVal.Value;
                 for (int i = 0; i < keyLength; i++)
                 {
-                    int dataSizeToSplit = Mathf.Min(remaningStr.Length, MAX_USER_DATA_SIZE);
+                    int dataSizeToSplit = Mathf.Min(remainingStr.Length, MAX_USER_DATA_SIZE);
 
-                    string splittedStr = remaningStr.Substring(0, dataSizeToSplit);
-                    remaningStr = remaningStr.Substring(dataSizeToSplit, remaningStr.Length - dataSizeToSplit);
+                    string splittedStr = remainingStr.Substring(0, dataSizeToSplit);
+                    remainingStr = remainingStr.Substring(dataSizeToSplit, remainingStr.Length - dataSizeToSplit);
 
                     // The first chunk keeps the original key and later chunks get "_1", "_2" and
                     // so on. A caller key that already ends in "_1" would clash with a chunk key,
