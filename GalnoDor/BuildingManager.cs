@@ -123,7 +123,7 @@ public class BuildingManager : MonoBehaviour
     [SerializeField]
     private float rotatorYoffset = 5f;
 
-    public void MakeOrReplaceCake(string newRocketName)
+    public void MakeOrReplaceCake(string newCakeName)
     {
         if (currentCakeView != null)
         {
@@ -134,14 +134,14 @@ public class BuildingManager : MonoBehaviour
         {
             // First throws InvalidOperationException when no prefab name matches, which the catch
             // turns into a fallback to the first prefab.
-            currentCakeView = Instantiate(cakePrefabs.First(x => x.gameObject.name.Equals(newRocketName)));
+            currentCakeView = Instantiate(cakePrefabs.First(x => x.gameObject.name.Equals(newCakeName)));
             preSectionPrefab = currentCakeView.preSectionPrefab;
             rotationTween = currentCakeView.transform.DORotate(Vector3.up * rotationSpeed, 1, RotateMode.FastBeyond360)
             .SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
         }
         catch (System.InvalidOperationException)
         {
-            Debug.LogError("No se encuentra el pastel con nombre: " + newRocketName + " - Instanciando default");
+            Debug.LogError("No se encuentra el pastel con nombre: " + newCakeName + " - Instanciando default");
             // The fallback keeps the previous preSectionPrefab and starts no rotation tween.
             currentCakeView = Instantiate(cakePrefabs[0]);
         }
@@ -153,8 +153,8 @@ public class BuildingManager : MonoBehaviour
     /// </summary>
     private void Awake()
     {
-        string currentRocket = DbManager.get.currentState.currentCake;
-        MakeOrReplaceCake(currentRocket);
+        string currentCake = DbManager.get.currentState.currentCake;
+        MakeOrReplaceCake(currentCake);
     }
 
     private int currentBlockIndex;

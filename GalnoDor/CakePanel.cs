@@ -63,8 +63,8 @@ public class CakePanel : MonoBehaviour
     [SerializeField]
     private Color normalUpgradeColor;
 
-    private List<Cake> rockets; // All the cakes 
-    private Cake currentViewRocket; // Current showing cake
+    private List<Cake> cakes; // All the cakes 
+    private Cake currentViewCake; // Current showing cake
     private int currentRank; // rank id in player db, used in some checks 
     private int index; // Current index of the list
 
@@ -78,39 +78,39 @@ public class CakePanel : MonoBehaviour
     [SerializeField]
     private UnityEngine.Sprite hcSprite;
 
-    private List<Cake> finalRocketList; // Final list with the unlocked cakes plus the next locked one
+    private List<Cake> finalCakeList; // Final list with the unlocked cakes plus the next locked one
     private void Start()
     {
-        rockets = GalnoDor.DbManager.get.cakes;
-        currentViewRocket = GalnoDor.DbManager.get.GetCurrentCake();
+        cakes = GalnoDor.DbManager.get.cakes;
+        currentViewCake = GalnoDor.DbManager.get.GetCurrentCake();
         currentRank = GalnoDor.DbManager.get.GetCurrentRank().id;
 
-        finalRocketList = new List<Cake>();
+        finalCakeList = new List<Cake>();
 
         //Check if there's a rank lower than the current one and push it, the rest are going to push the next one (locked cake to unlock)
-        for (int i = 0; i < rockets.Count; i++)
+        for (int i = 0; i < cakes.Count; i++)
         {
             // Cakes are walked in list order, so the list is assumed sorted by unlock rank; the
             // first cake above the player's rank is added as a locked preview and the scan stops
             // there.
-            if (rockets[i].minRankToUnlock <= currentRank)
-                finalRocketList.Add(rockets[i]);
+            if (cakes[i].minRankToUnlock <= currentRank)
+                finalCakeList.Add(cakes[i]);
             else
             {
-                finalRocketList.Add(rockets[i]);
+                finalCakeList.Add(cakes[i]);
                 break;
             }
         }
 
         // Assumes cake ids start at 1 and match list positions, so id 3 maps to index 2; the
         // current cake must also lie within the unlocked part of the list.
-        index = currentViewRocket.id - 1;
+        index = currentViewCake.id - 1;
         // Passing true only refreshes the panel at start, without rebuilding the cake or saving it
         // as the current one.
-        SetupRocketInfo(true);
+        SetupCakeInfo(true);
     }
 
-    private void SetupRocketInfo(bool avoidInstantiation = false)
+    private void SetupCakeInfo(bool avoidInstantiation = false)
     {
         if (!avoidInstantiation)
         {
@@ -118,34 +118,34 @@ public class CakePanel : MonoBehaviour
             // locked or unbought cake leaves the stored choice as it was.
             if (GetCurrentState().Equals(ProgressionState.Upgradeable) || GetCurrentState().Equals(ProgressionState.AlreadyMaxed))
             {
-                GameplayManager.get.buildingManager.MakeOrReplaceCake(currentViewRocket.idName);
+                GameplayManager.get.buildingManager.MakeOrReplaceCake(currentViewCake.idName);
                 GameplayManager.get.buildingManager.RestartBuilding();
 
-                GalnoDor.DbManager.get.currentState.currentCake = currentViewRocket.idName;
+                GalnoDor.DbManager.get.currentState.currentCake = currentViewCake.idName;
                 GalnoDor.DbManager.get.currentState.Save();
             }
         }
 
         // Popularity, caducity and prices are semicolon-separated lists with one entry per level,
         // and level 1 reads entry 0; a level above the entry count throws.
-        popularityText.text = " + " + currentViewRocket.popularity.Split(';')[currentViewRocket.currentLevel-1].Trim();
-        caducityText.text = currentViewRocket.caducity.Split(';')[currentViewRocket.currentLevel-1].Trim();
+        popularityText.text = " + " + currentViewCake.popularity.Split(';')[currentViewCake.currentLevel-1].Trim();
+        caducityText.text = currentViewCake.caducity.Split(';')[currentViewCake.currentLevel-1].Trim();
         
-        cakeIcon.sprite = rocketIcons.First(x => x.name.Equals(currentViewRocket.iconName));
+        cakeIcon.sprite = rocketIcons.First(x => x.name.Equals(currentViewCake.iconName));
         // Locked cakes are shown as a black silhouette with a hidden name.
-        cakeIcon.color = (currentRank < currentViewRocket.minRankToUnlock) ? Color.black : Color.white;
+        cakeIcon.color = (currentRank < currentViewCake.minRankToUnlock) ? Color.black : Color.white;
 
         // Looks the name up by id in the full cake list, which again assumes id minus one is the
         // list position.
-        string name = GalnoDor.DbManager.get.cakes[currentViewRocket.id - 1].showName;
+        string name = GalnoDor.DbManager.get.cakes[currentViewCake.id - 1].showName;
 
-        if ( currentRank < currentViewRocket.minRankToUnlock )
+        if ( currentRank < currentViewCake.minRankToUnlock )
             rocketName.text = "?????";
         else
             rocketName.text = GalnoDor.DbManager.get.Localize(name);
 
         // The slider is zero-based, so level 1 shows as 0.
-        powerSlider.value =(float)currentViewRocket.currentLevel-1;
+        powerSlider.value =(float)currentViewCake.currentLevel-1;
 
         UpdateState();
     }
@@ -153,17 +153,17 @@ public class CakePanel : MonoBehaviour
     public void NextRocket()
     {
         // Clamped so the arrows stop at either end of the list instead of wrapping.
-        index = Mathf.Clamp( index + 1, 0, finalRocketList.Count - 1 );
-        currentViewRocket = finalRocketList[index];
-        SetupRocketInfo();
+        index = Mathf.Clamp( index + 1, 0, finalCakeList.Count - 1 );
+        currentViewCake = finalCakeList[index];
+        SetupCakeInfo();
         GameplayManager.get.audioManager.ArrowButton();
     }
 
     public void PrevRocket()
     {
-        index = Mathf.Clamp( index - 1, 0, finalRocketList.Count - 1 );
-        currentViewRocket = finalRocketList[index];
-        SetupRocketInfo();
+        index = Mathf.Clamp( index - 1, 0, finalCakeList.Count - 1 );
+        currentViewCake = finalCakeList[index];
+        SetupCakeInfo();
         GameplayManager.get.audioManager.ArrowButton();
     }
 
@@ -197,10 +197,10 @@ public class CakePanel : MonoBehaviour
 
                 // Entry 0 of prices is the purchase price in hard currency; the later entries are
                 // the upgrade costs per level.
-                pricesText.text = currentViewRocket.prices.Split(';')[0].Trim();
+                pricesText.text = currentViewCake.prices.Split(';')[0].Trim();
 
                 coinIcon.sprite = hcSprite;
-                int value = int.Parse ( currentViewRocket.prices.Split(';')[0].Trim() );
+                int value = int.Parse ( currentViewCake.prices.Split(';')[0].Trim() );
                 buyButton.interactable = CurrencyManager.get.GetCurrency("HC") >= value;
                 
                 if(!buyButton.interactable)
@@ -220,7 +220,7 @@ public class CakePanel : MonoBehaviour
                 transactionsPanel.SetActive(false);
                 infoPanel.SetActive(false);
                 lockedInfoPanel.SetActive(true);
-                rankText.text = currentViewRocket.minRankToUnlock.ToString();
+                rankText.text = currentViewCake.minRankToUnlock.ToString();
 
                 break;
             case ProgressionState.Upgradeable:
@@ -230,7 +230,7 @@ public class CakePanel : MonoBehaviour
                 ShowPrices(true);
                 // Upgrade cost is read at index currentLevel, so level 1 pays entry 1; for example
                 // with "50;100;200" a level 1 cake pays 100 soft currency to reach level 2.
-                int richtValue = int.Parse(currentViewRocket.prices.Split(';')[currentViewRocket.currentLevel].Trim());
+                int richtValue = int.Parse(currentViewCake.prices.Split(';')[currentViewCake.currentLevel].Trim());
 
                 upgrade.interactable = CurrencyManager.get.GetCurrency("SC") >= richtValue;
                 infoPanel.SetActive(true);
@@ -250,45 +250,45 @@ public class CakePanel : MonoBehaviour
                 buyButton.gameObject.SetActive(false);
                 lockedInfoPanel.SetActive(false);
 
-                pricesText.text = currentViewRocket.prices.Split(';')[currentViewRocket.currentLevel].Trim();
+                pricesText.text = currentViewCake.prices.Split(';')[currentViewCake.currentLevel].Trim();
 
                 break;
         }
 
         leftArrow.interactable = !(index == 0);
-        rightArrow.interactable = !(index == finalRocketList.Count - 1);
+        rightArrow.interactable = !(index == finalCakeList.Count - 1);
     }
     public void BuyRocket()
     {
-        int price = int.Parse (currentViewRocket.prices.Split(';')[0].Trim());
+        int price = int.Parse (currentViewCake.prices.Split(';')[0].Trim());
        
         // The balance is checked again here, since the button state can be out of date after
         // currency changes.
         if ( CurrencyManager.get.GetCurrency("HC") >= price )
         {
             CurrencyManager.get.SubtractCurrency("HC", price);
-            currentViewRocket.purchased = true;
-            currentViewRocket.Save();
+            currentViewCake.purchased = true;
+            currentViewCake.Save();
 
             // Refreshing after the purchase makes the cake current and rebuilds it, because it is
             // now purchased.
-            SetupRocketInfo();
+            SetupCakeInfo();
         }
         
     }
     public void UpgradeRocket()
     {
-        int price = int.Parse(currentViewRocket.prices.Split(';')[currentViewRocket.currentLevel].Trim());
+        int price = int.Parse(currentViewCake.prices.Split(';')[currentViewCake.currentLevel].Trim());
 
         if (CurrencyManager.get.GetCurrency("SC") >= price)
         {
             CurrencyManager.get.SubtractCurrency("SC", price);
             // Level goes up only after payment; the next refresh reads the new price and text
             // entries.
-            currentViewRocket.currentLevel++;
-            currentViewRocket.Save();
+            currentViewCake.currentLevel++;
+            currentViewCake.Save();
 
-            SetupRocketInfo();
+            SetupCakeInfo();
         }
     }
 
@@ -299,15 +299,15 @@ public class CakePanel : MonoBehaviour
     /// </summary>
     private ProgressionState GetCurrentState()
     {
-        if ( !currentViewRocket.purchased && currentRank >= currentViewRocket.minRankToUnlock )
+        if ( !currentViewCake.purchased && currentRank >= currentViewCake.minRankToUnlock )
         {
             return ProgressionState.Purchasable;
         }
-        else if ( !currentViewRocket.purchased && currentRank < currentViewRocket.minRankToUnlock )
+        else if ( !currentViewCake.purchased && currentRank < currentViewCake.minRankToUnlock )
         {
             return ProgressionState.Locked;
         }
-        else if ( currentViewRocket.idName.Equals ( GalnoDor.DbManager.get.currentState.currentCake ) && currentViewRocket.currentLevel < currentViewRocket.prices.Split(';').Length )
+        else if ( currentViewCake.idName.Equals ( GalnoDor.DbManager.get.currentState.currentCake ) && currentViewCake.currentLevel < currentViewCake.prices.Split(';').Length )
         {
             return ProgressionState.Upgradeable;
         }

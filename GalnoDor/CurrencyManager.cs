@@ -16,8 +16,8 @@ public class CurrencyManager : MonoBehaviour
     /// <summary>
     /// Currency earned during a run that is shown in the counters but not yet saved.
     /// </summary>
-    private int temporalSC;
-    private int temporalHC;
+    private int tempSC;
+    private int tempHC;
 
     public Image hcIcon;
 
@@ -43,7 +43,7 @@ public class CurrencyManager : MonoBehaviour
         {
             // The counter animates from what is on screen to the saved amount plus the unsaved
             // part, so the label must always hold a plain integer.
-            int to = GetCurrency(code) + temporalSC;
+            int to = GetCurrency(code) + tempSC;
             int from = int.Parse(scText.text);
             DOTween.To(() => from, x => from = x, to, 0.5f).OnUpdate(()=>
             {
@@ -52,7 +52,7 @@ public class CurrencyManager : MonoBehaviour
         }
         else
         {
-            int to = GetCurrency(code) + temporalHC;
+            int to = GetCurrency(code) + tempHC;
             int from = int.Parse(hcText.text);
             DOTween.To(() => from, x => from = x, to, 0.5f).OnUpdate(()=>
             {
@@ -66,12 +66,12 @@ public class CurrencyManager : MonoBehaviour
         SetCurrency(code, GetCurrency(code) + amount);
     }
 
-    public void AddTemporalCurrency(string code, int amount)
+    public void AddTempCurrency(string code, int amount)
     {
         if(code.Equals("SC"))
-            temporalSC += amount;
+            tempSC += amount;
         else
-            temporalHC += amount;
+            tempHC += amount;
 
         UpdateText(code);
     }
@@ -82,13 +82,13 @@ public class CurrencyManager : MonoBehaviour
         {
             // Saves without a text update, since the counter already shows this total from the
             // temporary animation.
-            SetCurrency(code, GetCurrency(code) + temporalSC, false);
-            temporalSC = 0;
+            SetCurrency(code, GetCurrency(code) + tempSC, false);
+            tempSC = 0;
         }
         else
         {
-            SetCurrency(code, GetCurrency(code) + temporalHC, false);
-            temporalHC = 0;
+            SetCurrency(code, GetCurrency(code) + tempHC, false);
+            tempHC = 0;
         }
     }
             

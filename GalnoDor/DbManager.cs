@@ -55,8 +55,8 @@ namespace GalnoDor {
 			return shelfs [shelfs.Length - 1];
 		}
 
-		private List<ExposedCake> _deployedSatellites;
-		public List<ExposedCake> exposedCakes { get { if (_deployedSatellites == null) { _deployedSatellites = base.GetTable<ExposedCake>(); } return _deployedSatellites; } }
+		private List<ExposedCake> _exposedCakes;
+		public List<ExposedCake> exposedCakes { get { if (_exposedCakes == null) { _exposedCakes = base.GetTable<ExposedCake>(); } return _exposedCakes; } }
 
 		private List<Currency> _currencies;
 		public List<Currency> currencies { get { if (_currencies == null) { _currencies = base.GetTable<Currency>(); } return _currencies; } }
@@ -146,7 +146,7 @@ namespace GalnoDor {
 			_currencies = base.GetTable<Currency>();
 			_currentState = base.GetTable<CurrentState>()[0];
 			_cakes = base.GetTable<Cake>();
-			_deployedSatellites = base.GetTable<ExposedCake>();
+			_exposedCakes = base.GetTable<ExposedCake>();
 			// Read again through gameSettings, which counts the session in the current user settings.
 			_gameSettings = null; _userSettings = null;
 			_finalToppings = base.GetTable<FinalTopping>();

@@ -65,14 +65,14 @@ public class FinalToppingPanel : MonoBehaviour {
 		currentFinalTopping = finalToppingsList.First(x => x.idName.Equals(GalnoDor.DbManager.get.currentState.currentFinalTopping));
 		// Assumes ids are 1-based and match list positions; for example, id 3 gives index 2.
 		index = currentFinalTopping.id - 1;
-		SetupSatInfo (true);
+		SetupToppingInfo (true);
 	}
 
 	/// <summary>
 	/// Start passes true so that opening the panel neither replaces the placed topping nor saves
 	/// the state again.
 	/// </summary>
-	void SetupSatInfo (bool avoidInstantiation = false) {
+	void SetupToppingInfo (bool avoidInstantiation = false) {
 		if (!avoidInstantiation) {
 			// Only a purchased, unlocked topping is applied and saved as current. Browsing any
 			// other topping changes only the display.
@@ -158,14 +158,14 @@ public class FinalToppingPanel : MonoBehaviour {
 	public void NextSat () {
 		index = Mathf.Clamp (index + 1, 0, finalToppingsList.Count - 1);
 		currentFinalTopping = finalToppingsList [index];
-		SetupSatInfo ();
+		SetupToppingInfo ();
 		GameplayManager.get.audioManager.ArrowButton ();
 	}
 
 	public void PrevSat () {
 		index = Mathf.Clamp (index - 1, 0, finalToppingsList.Count - 1);
 		currentFinalTopping = finalToppingsList [index];
-		SetupSatInfo ();
+		SetupToppingInfo ();
 		GameplayManager.get.audioManager.ArrowButton ();
 	}
 
@@ -177,7 +177,7 @@ public class FinalToppingPanel : MonoBehaviour {
 			CurrencyManager.get.SubtractCurrency ("SC", priceUpgrade);
 			currentFinalTopping.currentLevel++;
 			currentFinalTopping.Save ();
-			SetupSatInfo ();
+			SetupToppingInfo ();
 		}
 	}
 
@@ -189,7 +189,7 @@ public class FinalToppingPanel : MonoBehaviour {
 			CurrencyManager.get.SubtractCurrency ("SC", priceBuy);
 			currentFinalTopping.purchased = true;
 			currentFinalTopping.Save ();
-			SetupSatInfo ();
+			SetupToppingInfo ();
 		}
 	}
 }

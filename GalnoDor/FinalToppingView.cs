@@ -13,7 +13,7 @@ public class FinalToppingView : MonoBehaviour
     /// <summary>
     /// Called right after the topping is created, before it is hidden until placement.
     /// </summary>
-    public void Setup (FinalTopping sat)
+    public void Setup (FinalTopping topping)
     {
     }
 }

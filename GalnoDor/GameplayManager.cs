@@ -111,7 +111,7 @@ public class GameplayManager : MonoBehaviour
         // The visible height of an orthographic camera is twice its size.
         cameraHeight =(2f * Camera.main.orthographicSize);
 
-        fullCakeNotification.SetActive(CheckFullDeployedSats());
+        fullCakeNotification.SetActive(CheckFullExposedCakes());
 
         GameAnalytics.NewProgressionEvent( GAProgressionStatus.Start , "game");
 
@@ -173,7 +173,7 @@ public class GameplayManager : MonoBehaviour
         @get.audioManager.PlayButton();
     }
 
-    public bool CheckFullDeployedSats()
+    public bool CheckFullExposedCakes()
     {
         List<ExposedCake> cakes = DbManager.get.exposedCakes;
         DateTime currentTime = DateTime.Now;

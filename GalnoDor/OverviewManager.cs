@@ -94,8 +94,8 @@ public class OverviewManager : MonoBehaviour {
             noInetMessage.gameObject.SetActive(true);
         }
     }
-    public void NewSatSmoke(Transform newSatellite)
+    public void NewSatSmoke(Transform newCake)
     {   
-        ParticleSystem a = Instantiate(newSatPrefab, newSatellite.position, newSatellite.rotation, newSatellite);
+        ParticleSystem a = Instantiate(newSatPrefab, newCake.position, newCake.rotation, newCake);
     }
 }

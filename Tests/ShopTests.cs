@@ -113,7 +113,7 @@ public class ShopTests
 		Assert.Equal(20, Game.Stored("HC"));
 		Assert.Equal("20", Text("HC"));
 
-		game.Run("call CurrencyManager.AddTemporalCurrency SC 30", "wait 0.6");
+		game.Run("call CurrencyManager.AddTempCurrency SC 30", "wait 0.6");
 		Assert.Equal("280", Text("SC"));
 		Assert.Equal(250, Game.Stored("SC"));
 		game.Run("call CurrencyManager.SaveTempCurrency SC", "wait 0.6");
