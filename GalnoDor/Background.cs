@@ -56,10 +56,10 @@ public class Background : MonoBehaviour
         for (int i = 0; i < 3; i++)
         {
             //Instanciamos y posicionamos en la altura de cada estrella
-            var stars3 = Instantiate(starPrefab, transform);
+            var starMarker = Instantiate(starPrefab, transform);
             // Markers start three sections up, matching a height count in sections: a threshold of
             // 10 with sectionsHeight 0.5 gives y = 1.5 + 5 = 6.5.
-            stars3.transform.position = new Vector3(0f, GameplayManager.get.buildingManager.sectionsHeight * 3 + heights[i] * GameplayManager.get.buildingManager.sectionsHeight, 0);
+            starMarker.transform.position = new Vector3(0f, GameplayManager.get.buildingManager.sectionsHeight * 3 + heights[i] * GameplayManager.get.buildingManager.sectionsHeight, 0);
         }
     }
 

@@ -230,8 +230,8 @@ public class BuildingManager : MonoBehaviour
         // follows the width four layers below the top: scale 0.5 gives 2.375, clamped to 1..4.75.
         if (currentBlockIndex > 8)
         {
-            var p = currentCakeView.GetComponentsInChildren<RocketSection>();
-            var scaleOfThisPrefab = p[p.Length - 5].transform.localScale.x;
+            var sections = currentCakeView.GetComponentsInChildren<RocketSection>();
+            var scaleOfThisPrefab = sections[sections.Length - 5].transform.localScale.x;
             orbitRadius = Mathf.Clamp(4.75f * scaleOfThisPrefab, 1f, 4.75f);
             //Calculates the orbit radius of the rainbow
         }
@@ -384,25 +384,25 @@ public class BuildingManager : MonoBehaviour
         // or a level past the list throws.
         int popularityPoints = int.Parse(currentCake.popularity.Split(';')[currentCake.currentLevel - 1].Trim());
         int toppingPts = int.Parse(currentTopping.popularity.Split(';')[currentTopping.currentLevel - 1].Trim());
-        int hourSeconds = int.Parse(currentCake.caducity.Split(';')[currentCake.currentLevel - 1].Trim());
+        int caducityHours = int.Parse(currentCake.caducity.Split(';')[currentCake.currentLevel - 1].Trim());
         int totalPoints = popularityPoints + toppingPts;
 
         List<Star> stars = DbManager.get.stars;
-        int[] minToLose = new int[3] { stars[0].star1Height, stars[0].star2Height, stars[0].star3Height };
+        int[] starHeights = new int[3] { stars[0].star1Height, stars[0].star2Height, stars[0].star3Height };
         for (int i = 0; i < stars.Count - 1; i++)
         {
             if (DbManager.get.currentState.currentRank > stars[i].rank)
             {
-                minToLose[0] = stars[i + 1].star1Height;
-                minToLose[1] = stars[i + 1].star2Height;
-                minToLose[2] = stars[i + 1].star3Height;
+                starHeights[0] = stars[i + 1].star1Height;
+                starHeights[1] = stars[i + 1].star2Height;
+                starHeights[2] = stars[i + 1].star3Height;
             }
         }
 
         int currentStars = 0;
-        for (var i = 0; i < minToLose.Length; i++)
+        for (var i = 0; i < starHeights.Length; i++)
         {
-            if (finalScore >= minToLose[i])
+            if (finalScore >= starHeights[i])
             {
                 currentStars++;
             }
@@ -411,16 +411,16 @@ public class BuildingManager : MonoBehaviour
         // 30 popularity points with a score of 20 give 60 income per hour; capacity is two hours
         // of it.
         float income = totalPoints * finalScore / 10f;
-        float hourIncome = income * hourSeconds;
+        float totalIncome = income * caducityHours;
         float capacity = income * 2f;
 
         ExposedCake exposedCake = new ExposedCake();
         exposedCake.incomePerHour = income;
-        exposedCake.durability = hourSeconds;
+        exposedCake.durability = caducityHours;
         exposedCake.stars = currentStars;
 
         GameplayManager.get.resultsPanel.gameObject.SetActive(true);
-        GameplayManager.get.resultsPanel.SetupResults(totalPoints, finalScore, currentStars, hourIncome);
+        GameplayManager.get.resultsPanel.SetupResults(totalPoints, finalScore, currentStars, totalIncome);
 
         bool spawn = false;
         Shelf shelf = DbManager.get.shelfs[0];
@@ -459,8 +459,8 @@ public class BuildingManager : MonoBehaviour
         {
             int shelfIndex = UnityEngine.Random.Range(0, DbManager.get.shelfs.Length);
             shelf = DbManager.get.shelfs[shelfIndex];
-            var cakesPerShelf = DbManager.get.exposedCakes.FindAll(x => x.currentShelf == shelf.id);
-            if (cakesPerShelf.Count < 4)
+            var cakesOnShelf = DbManager.get.exposedCakes.FindAll(x => x.currentShelf == shelf.id);
+            if (cakesOnShelf.Count < 4)
             {
                 spawn = true;
                 bool newSpot = false;
@@ -468,9 +468,9 @@ public class BuildingManager : MonoBehaviour
                 while (!newSpot)
                 {
                     column = UnityEngine.Random.Range(0, 4);
-                    var finalCake = cakesPerShelf.Find(x => x.currentColumn == column);
+                    var cakeInColumn = cakesOnShelf.Find(x => x.currentColumn == column);
 
-                    if (finalCake == null)
+                    if (cakeInColumn == null)
                     {
                         newSpot = true;
                     }
@@ -481,7 +481,7 @@ public class BuildingManager : MonoBehaviour
         exposedCake.currentColumn = column;
         exposedCake.currentShelf = shelf.id;
         // The caducity value is used as hours.
-        exposedCake.caducityDate = DateTime.Now.AddHours(hourSeconds);
+        exposedCake.caducityDate = DateTime.Now.AddHours(caducityHours);
         // Set one hour back so the first harvest already has an hour of income.
         exposedCake.lastHarvest = DateTime.Now.AddHours(-1);
         exposedCake.maxCapacity = capacity;
@@ -496,9 +496,9 @@ public class BuildingManager : MonoBehaviour
         DbManager.get.SaveStatisticsToPlayFab(0f);
     }
 
-    private void Vibrate(bool newDev, bool success)
+    private void Vibrate(bool isNewDevice, bool success)
     {
-        if (DbManager.get.userSettings.allowVibration && newDev)
+        if (DbManager.get.userSettings.allowVibration && isNewDevice)
         {
             if (success)
             {
@@ -527,12 +527,12 @@ public class BuildingManager : MonoBehaviour
         gameCenter = new Vector3(0, mainCam.transform.position.y - rotatorYoffset, 0);
         // Orbits even after game over, since the early return comes later.
         orbiter.RotateAround(gameCenter, this.transform.up, rainbowVelocity * Time.deltaTime);
-        Vector3 v3AB = orbiter.position - gameCenter;
-        v3AB.y = 0;
+        Vector3 orbitOffset = orbiter.position - gameCenter;
+        orbitOffset.y = 0;
 
         // Flattens the offset and reprojects it so the orbiter keeps a horizontal circle of
         // orbitRadius around the moving centre.
-        orbiter.position = gameCenter + v3AB.normalized * orbitRadius;
+        orbiter.position = gameCenter + orbitOffset.normalized * orbitRadius;
 
         if (currentPreSection == null || gameOver)
             return;
@@ -556,7 +556,7 @@ public class BuildingManager : MonoBehaviour
 
     public void SetRotatorFX(int level)
     {
-        ParticleSystem.MainModule rainbowCol = rainbowRotator.main;
+        ParticleSystem.MainModule rainbowMain = rainbowRotator.main;
         Color newCol = Color.white;
         if (level <= 0)
         {
@@ -589,7 +589,7 @@ public class BuildingManager : MonoBehaviour
             default:
                 break;
         }
-        rainbowCol.startColor = newCol;
+        rainbowMain.startColor = newCol;
     }
 
     private bool TouchAvoidInterface()

@@ -230,9 +230,9 @@ public class CakePanel : MonoBehaviour
                 ShowPrices(true);
                 // Upgrade cost is read at index currentLevel, so level 1 pays entry 1; for example
                 // with "50;100;200" a level 1 cake pays 100 soft currency to reach level 2.
-                int richtValue = int.Parse(currentViewCake.prices.Split(';')[currentViewCake.currentLevel].Trim());
+                int upgradePrice = int.Parse(currentViewCake.prices.Split(';')[currentViewCake.currentLevel].Trim());
 
-                upgrade.interactable = CurrencyManager.get.GetCurrency("SC") >= richtValue;
+                upgrade.interactable = CurrencyManager.get.GetCurrency("SC") >= upgradePrice;
                 infoPanel.SetActive(true);
                 if ( !upgrade.interactable )
                 {

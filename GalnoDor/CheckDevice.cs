@@ -5,7 +5,7 @@ public class CheckDevice
 	public  bool isNewDevice ()
 	{
 		//IPhone to test: https://www.everymac.com/mac-answers/snow-leopard-mac-faq/ios-os-faq-how-to-tell-iphone-device-name.html
-		float rateDPI;
+		float apiLevel;
 		string osName = SystemInfo.operatingSystem;
 		// Takes the first word of the OS string to find the platform; iOS devices are always
 		// accepted.
@@ -20,9 +20,9 @@ public class CheckDevice
 		{ 
 			// Takes the first two characters after the first dash as the API level; a string
 			// without a dash or shorter there throws.
-			rateDPI = float.Parse ( osName.Split('-')[1].Substring (0, 2) );
+			apiLevel = float.Parse ( osName.Split('-')[1].Substring (0, 2) );
 			//only the latests android versions are going to support the app
-			if(rateDPI<24)
+			if(apiLevel<24)
 				return false;
 		}
 		return true;

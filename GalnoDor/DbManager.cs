@@ -136,9 +136,9 @@ namespace GalnoDor {
 			base.sqlManager.Initialize(true);
 			PreloadTables ();
 
-			var newGameRefresh = gameSettings.Find (x => x.idName.Equals("DatabaseVersion"));
-			newGameRefresh.value = float.Parse (Application.version, System.Globalization.CultureInfo.InvariantCulture);
-			newGameRefresh.Save ();
+			var databaseVersion = gameSettings.Find (x => x.idName.Equals("DatabaseVersion"));
+			databaseVersion.value = float.Parse (Application.version, System.Globalization.CultureInfo.InvariantCulture);
+			databaseVersion.Save ();
 			SceneManager.LoadScene (0);
 		}
 

@@ -30,17 +30,17 @@ public class DecalPolygon {
 			return polygon;
 		}
 		DecalPolygon outPolygon = new DecalPolygon ();
-		for (int i2 = 0; i2 < polygon.vertices.Count; i2++) {
-			int curIdx = i2 + 1;
-			curIdx %= polygon.vertices.Count;
-			if (sides[i2]) {
-				outPolygon.vertices.Add (polygon.vertices[i2]);
+		for (int i = 0; i < polygon.vertices.Count; i++) {
+			int nextIdx = i + 1;
+			nextIdx %= polygon.vertices.Count;
+			if (sides[i]) {
+				outPolygon.vertices.Add (polygon.vertices[i]);
 			}
 			// Where an edge crosses the plane, the crossing point is added right after its start
 			// vertex, so winding order is kept.
-			if (sides[i2] != sides[curIdx]) {
-				Vector3 segA = polygon.vertices[curIdx];
-				Vector3 segB = polygon.vertices[i2];
+			if (sides[i] != sides[nextIdx]) {
+				Vector3 segA = polygon.vertices[nextIdx];
+				Vector3 segB = polygon.vertices[i];
 				Vector3 newVertex = LineCast(plane, segA, segB);
 				outPolygon.vertices.Add (newVertex);
 			}

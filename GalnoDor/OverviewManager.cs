@@ -19,7 +19,7 @@ public class OverviewManager : MonoBehaviour {
     private Transform scrollView;
     [SerializeField]
     private Image fadePanel;
-    float transitionDuation = 1;
+    float transitionDuration = 1;
 
     public float minMinutesToHarvest = 1f;
 
@@ -53,7 +53,7 @@ public class OverviewManager : MonoBehaviour {
     {
         // Starts fully black so the fade-in hides the first frames.
         fadePanel.color = Color.black;
-        fadePanel.DOFade(0, transitionDuation);
+        fadePanel.DOFade(0, transitionDuration);
     }
 
     public void SwapToGameplay()

@@ -13,7 +13,7 @@ public class ResultsPanel : MonoBehaviour
 
     [SerializeField] private Image cakeIcon;
 
-    public void SetupResults(int popu, int floors, int nStars, float totalPrice)
+    public void SetupResults(int popularity, int floors, int nStars, float totalPrice)
     {
         // First throws if no rocket icon's name matches the current cake's iconName.
         cakeIcon.sprite = GameplayManager.get.cakePanel.rocketIcons.First(x => x.name.Equals(GalnoDor.DbManager.get.GetCurrentCake().iconName));
@@ -22,7 +22,7 @@ public class ResultsPanel : MonoBehaviour
         // finishes.
         transform.DOScale(Vector3.zero, .3f).From().OnComplete(()=> StartCoroutine(StarsAnimation(nStars)));
 
-        popularityValue.text = popu.ToString();
+        popularityValue.text = popularity.ToString();
         floorsValue.text = floors.ToString();
         finalPrice.text = ((int)totalPrice).ToString();
     }

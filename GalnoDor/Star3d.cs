@@ -17,9 +17,9 @@ public class Star3d : MonoBehaviour
         // picked keeps the burst to once, when the tower height first passes the star.
         if(GameplayManager.get.buildingManager.currentHeight > transform.position.y && !picked)
         {
-            ParticleSystem _ps = Instantiate(starPickUp, new Vector3(transform.position.x, transform.position.y, transform.position.z + 2), Quaternion.identity, this.transform);
-            _ps.Play();
-            StartCoroutine(Autodestroy(_ps));
+            ParticleSystem burst = Instantiate(starPickUp, new Vector3(transform.position.x, transform.position.y, transform.position.z + 2), Quaternion.identity, this.transform);
+            burst.Play();
+            StartCoroutine(Autodestroy(burst));
             picked = true;
 
             transform.DOScale(Vector3.zero, .5f);

@@ -1005,10 +1005,10 @@ namespace GalnoDor.PlayFab
                 // Number of chunks this value needs, rounded up. Example: a 25,000-character value
                 // gives 3 chunks of 10,000, 10,000 and 5,000 characters. An empty value gives 0
                 // chunks, so its key is dropped from the upload.
-                int keyLength = Mathf.CeilToInt(strLength / (float)MAX_USER_DATA_SIZE);
+                int chunkCount = Mathf.CeilToInt(strLength / (float)MAX_USER_DATA_SIZE);
 
                 string remainingStr = curKeyVal.Value;
-                for (int i = 0; i < keyLength; i++)
+                for (int i = 0; i < chunkCount; i++)
                 {
                     int dataSizeToSplit = Mathf.Min(remainingStr.Length, MAX_USER_DATA_SIZE);
 
