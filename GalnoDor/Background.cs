@@ -72,7 +72,7 @@ public class Background : MonoBehaviour
             oldHeight = GameplayManager.get.buildingManager.currentHeight;
             var theDecoration = Instantiate(decoration[UnityEngine.Random.Range(0, decoration.Count)], transform);
             // Random.Range with ints excludes the maximum, so x is one of -3..2.
-            theDecoration.gameObject.transform.localPosition = new Vector3(UnityEngine.Random.Range(-3, 3), lastDecorationPos, 0);
+            theDecoration.transform.localPosition = new Vector3(UnityEngine.Random.Range(-3, 3), lastDecorationPos, 0);
             lastDecorationPos += decorationDistance;
         }
     }

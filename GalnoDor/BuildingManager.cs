@@ -139,7 +139,7 @@ public class BuildingManager : MonoBehaviour
             rotationTween = currentCakeView.transform.DORotate(Vector3.up * rotationSpeed, 1, RotateMode.FastBeyond360)
             .SetEase(Ease.Linear).SetLoops(-1, LoopType.Incremental);
         }
-        catch (System.InvalidOperationException)
+        catch (InvalidOperationException)
         {
             Debug.LogError("No se encuentra el pastel con nombre: " + newCakeName + " - Instanciando default");
             // The fallback keeps the previous preSectionPrefab and starts no rotation tween.
@@ -296,7 +296,7 @@ public class BuildingManager : MonoBehaviour
         {
             GameplayManager.get.currentFinalTopping.gameObject.SetActive(true);
             var finalTopping = GameplayManager.get.currentFinalTopping.transform;
-            finalTopping.transform.position = new Vector3(0, currentHeight + 10, 0);
+            finalTopping.position = new Vector3(0, currentHeight + 10, 0);
             finalTopping.DOMove(newPosition, .75f).SetEase(Ease.InSine).OnComplete(() =>
               {
                   finalTopping.DOScaleY(-.05f, 0.15f).SetRelative().SetLoops(2, LoopType.Yoyo).SetEase(Ease.InOutSine);
@@ -317,7 +317,7 @@ public class BuildingManager : MonoBehaviour
         else
         {
             // Capped at 30 floors.
-            int floors = (int)Mathf.Clamp(GetComponentsInChildren<RocketSection>().Length, 0, 30);
+            int floors = Mathf.Clamp(GetComponentsInChildren<RocketSection>().Length, 0, 30);
             float newZoomSize = Camera.main.orthographicSize + floors * .15f;
             Vibrate(canVibrate, false);
             GameplayManager.get.scoreManager.ShakeText();
@@ -327,7 +327,7 @@ public class BuildingManager : MonoBehaviour
             yield return new WaitForSeconds(.5f);
             StartCoroutine(CakeFall());
         }
-        GameAnalyticsSDK.GameAnalytics.NewProgressionEvent(GameAnalyticsSDK.GAProgressionStatus.Complete, "game", scoreManager.currentScore);
+        GameAnalytics.NewProgressionEvent(GAProgressionStatus.Complete, "game", scoreManager.currentScore);
         yield return 0;
     }
 
@@ -552,7 +552,7 @@ public class BuildingManager : MonoBehaviour
     }
 
     [SerializeField]
-    private DG.Tweening.Ease placingEase;
+    private Ease placingEase;
 
     public void SetRotatorFX(int level)
     {

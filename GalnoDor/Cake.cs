@@ -2,7 +2,7 @@ using UnityEngine;
 using GalnoDor;
 
 // Represents the Cakes you can buy and exhibit
-public class Cake : GalnoDor.DbTable {
+public class Cake : DbTable {
 	public string idName { get; set; }
 	public string showName { get; set; }
 	public string prices { get; set; }

@@ -69,14 +69,14 @@ public class CakePanel : MonoBehaviour
     private int index; // Current index of the list
 
     [SerializeField]
-    public UnityEngine.Sprite[] rocketIcons;
+    public Sprite[] rocketIcons;
 
     [SerializeField]
-    private UnityEngine.UI.Image coinIcon;
+    private Image coinIcon;
     [SerializeField]
-    private UnityEngine.Sprite scSprite;
+    private Sprite scSprite;
     [SerializeField]
-    private UnityEngine.Sprite hcSprite;
+    private Sprite hcSprite;
 
     private List<Cake> finalCakeList; // Final list with the unlocked cakes plus the next locked one
     private void Start()
@@ -145,7 +145,7 @@ public class CakePanel : MonoBehaviour
             rocketName.text = GalnoDor.DbManager.get.Localize(name);
 
         // The slider is zero-based, so level 1 shows as 0.
-        powerSlider.value =(float)currentViewCake.currentLevel-1;
+        powerSlider.value =currentViewCake.currentLevel-1;
 
         UpdateState();
     }

@@ -106,7 +106,7 @@ namespace GalnoDor
 		{
 			var target = GetTextByKey(localizedKey);
 			if (target == null)
-								throw new BlissException("There is no " + typeof(LocalizedText).Name + " with the key " + localizedKey);
+				throw new BlissException("There is no " + typeof(LocalizedText).Name + " with the key " + localizedKey);
 			
 			// Reads the column named by shortLanguage; "xx" has no property and fails here.
 			return (string)typeof(LocalizedText).GetProperty(userSettings.shortLanguage).GetValue(target, null);

@@ -5,7 +5,7 @@ using GalnoDor;
 /// <summary>
 /// Loaded once and cached by DbManager; incomePerHour is summed across rows for statistics.
 /// </summary>
-public class ExposedCake : GalnoDor.DbTable {
+public class ExposedCake : DbTable {
 	public string idName { get; set; }
 	public int currentShelf { get; set; }
 	public int currentColumn { get; set; }

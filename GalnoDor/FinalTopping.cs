@@ -2,7 +2,7 @@ using UnityEngine;
 using GalnoDor;
 
 // Represents Finaltoppings for the cakes. Displayed on the corresponding panel in ui
-public class FinalTopping : GalnoDor.DbTable {
+public class FinalTopping : DbTable {
 	public string idName { get; set; }
 	public string showName { get; set; }
 	public int currentLevel { get; set; }

@@ -159,7 +159,7 @@ public class GameplayManager : MonoBehaviour
 
     public void SwapToOrbitScene()
     {
-        @get.audioManager.OrbitButton();
+        get.audioManager.OrbitButton();
         CurrencyManager.get.HideCurrency();
         fadePanel.DOFade(1, transitionDuation).OnComplete(() =>
         {
@@ -170,7 +170,7 @@ public class GameplayManager : MonoBehaviour
     public void PlayAgain()
     {
         SceneManager.LoadScene(1);
-        @get.audioManager.PlayButton();
+        get.audioManager.PlayButton();
     }
 
     public bool CheckFullExposedCakes()

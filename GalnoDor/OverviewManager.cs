@@ -96,6 +96,6 @@ public class OverviewManager : MonoBehaviour {
     }
     public void NewSatSmoke(Transform newCake)
     {   
-        ParticleSystem a = Instantiate(newSatPrefab, newCake.position, newCake.rotation, newCake);
+        Instantiate(newSatPrefab, newCake.position, newCake.rotation, newCake);
     }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using GalnoDor;
 
 // Represent the exp you must have to get a certain rank
-public class Rank : GalnoDor.DbTable {
+public class Rank : DbTable {
     public string name { get; set; }
 	public int nextRankExp { get; set; }
 }

@@ -2,7 +2,7 @@ using UnityEngine;
 using GalnoDor;
 
 // Represents the star configuration
-public class Star : GalnoDor.DbTable {
+public class Star : DbTable {
 	public int id { get; set; }
 	public int rank { get; set; }
 	public int star1Height { get; set; }

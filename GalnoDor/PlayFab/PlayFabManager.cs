@@ -417,7 +417,7 @@ namespace GalnoDor.PlayFab
                 // progress.
                 if(Singleton<UM_GameServiceManager>.Instance.ConnectionSate != UM_ConnectionState.CONNECTED && Singleton<UM_GameServiceManager>.Instance.ConnectionSate != UM_ConnectionState.CONNECTING)
                 {
-                    SA.Common.Pattern.Singleton<UM_GameServiceManager>.Instance.Connect();
+                    Singleton<UM_GameServiceManager>.Instance.Connect();
                 }
 
                 // Fires once on each change from disconnected to connected, not on every pass
@@ -454,7 +454,7 @@ namespace GalnoDor.PlayFab
             // The handler unsubscribes when the token arrives, so it runs once for each LoadToken
             // call.
             GooglePlayManager.ActionOAuthTokenLoaded += OnGooglePlayOAuthTokenLoaded;
-            SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.LoadToken();
+            Singleton<GooglePlayManager>.Instance.LoadToken();
         }
         void OnGooglePlayOAuthTokenLoaded(string token)
         {
@@ -1027,7 +1027,7 @@ namespace GalnoDor.PlayFab
             // sees the split keys after SaveData returns.
             data.Clear();
 
-            //Copy data does to original
+            //Copy the split data back to the original
             foreach (var curDataSplitted in dataSplitted)
             {
                 data.Add(curDataSplitted.Key, curDataSplitted.Value);
