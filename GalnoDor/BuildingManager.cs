@@ -244,12 +244,12 @@ public class BuildingManager : MonoBehaviour
         currentPreSection.transform.DOScaleY(-.08f, 0.2f).SetRelative().SetLoops(2, LoopType.Yoyo).SetEase(placingEase);
         currentPreSection.transform.DOLocalMoveY(-.025f, 0.2f).SetRelative().SetLoops(2, LoopType.Yoyo).SetEase(placingEase);
 
-        MatnDecal material = currentCakeView.GetMaterialAndDecal(currentMaxScale, minimumSectionScale, initialMaxScale);
-        currentPreSection.SetMaterial(isPerfect ? currentCakeView.neutralMat : material.material);
+        MatnDecal materialAndDecal = currentCakeView.GetMaterialAndDecal(currentMaxScale, minimumSectionScale, initialMaxScale);
+        currentPreSection.SetMaterial(isPerfect ? currentCakeView.neutralMat : materialAndDecal.material);
         isPerfect = false;
-        if (material.decal != null)
+        if (materialAndDecal.decal != null)
         {
-            currentPreSection.SetDecal(material.decal);
+            currentPreSection.SetDecal(materialAndDecal.decal);
         }
 
         normalSectionScale.x = currentMaxScale;
